@@ -1,0 +1,6 @@
+namespace ImageProcessing
+{
+	internal class ProcessorBase
+	{
+	}
+}

@@ -1,0 +1,180 @@
+using System;
+using System.IO;
+
+
+namespace ImageProcessing
+{
+	/// <summary>
+	///	Runs the frame builder and the codec checks, and reports their results.
+	/// </summary>
+	internal class VerificationRunner
+	{
+		/// <param name="boolThrow">When false, the result is also written to a text file.</param>
+		public bool RunAndReport(bool boolThrow, string strInputDirectory, string strOutputDirectory, int intWidth, int intHeight, string strCodec, bool invertColors, bool useAlternateResize, bool addBorder, bool addReflection, bool appendTrailer, bool separateFiles, string initialAVI)
+		{
+
+			//assume first it will go well
+			bool success = true;
+
+			try
+			{
+				FrameBuilder avi = new FrameBuilder();
+
+				success = avi.BuildFrames(strInputDirectory, strOutputDirectory, intWidth, intHeight, strCodec, invertColors, useAlternateResize, addBorder, addReflection, appendTrailer, separateFiles, initialAVI);
+
+				if (success == false)
+				{
+					Console.WriteLine(AVIgenerate.Properties.Resources.blCreatingProcessFailed);
+				}
+
+
+				//log result to a file
+				if (boolThrow == false)
+				{
+					File.WriteAllText(AVIgenerate.Properties.Resources.blReturnValuesTxt, success.ToString());
+				}
+			}
+			catch (Exception ex)
+			{
+				throw ex;
+			}
+			return success;
+		}
+
+
+		/// <summary>
+		///		Checks a fixed set of codecs and writes down which of them are usable.
+		/// </summary>
+		/// <param name="boolThrow">When false, the report is also written to a text file.</param>
+		internal void WriteReport(bool boolThrow)
+		{
+			try
+			{
+				string text = "";
+
+				if (this.ValidateName(StringDecoder.DecodeString("JŌɌ̈́"), false) == true)
+				{
+					text = text + StringDecoder.DecodeString("JŬɬͤ");
+				}
+				text = text + "\r\n";
+
+				if (this.ValidateName(StringDecoder.DecodeString("\\ŕɋͅ"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.dx;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("@Ŋɔ͙"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.dy;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("Iķɑ̳"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.dz;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("VŗȰ̰"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.ea;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("MőȰ̰"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.eb;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("Mŕȱ̱"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.ec;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("Mŕȱ̳"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.ed;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("Mŕȶ̱"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.ee;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("Mŕȷ̱"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.ef;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("MőɃ͖"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.eg;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("]ŀȳ̳"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.eh;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("MŚɗ͗"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.ei;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("]Ŗɔ̸"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.ej;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("]ŕȻ̳"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.ek;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("]Ŗɛ̳"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.el;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("IőɎ̈́"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.em;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("SŎɔ̰"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.en;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("SŎɔ̳"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.eo;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("SŎɔ̲"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.ep;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("IŐɔ͂"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.eq;
+				}
+				if (this.ValidateName(StringDecoder.DecodeString("Gŕɋͅ"), false) == true)
+				{
+					text = text + AVIgenerate.Properties.Resources.er;
+				}
+				Console.WriteLine(StringDecoder.DecodeString("\u000B") + text + StringDecoder.DecodeString("\u000B") + boolThrow);
+				if (boolThrow == false)
+				{
+					System.IO.File.WriteAllText(AVIgenerate.Properties.Resources.dr, text, System.Text.Encoding.Unicode);
+				}
+
+			}
+			catch (Exception ex)
+			{
+				throw ex;
+			}
+		}
+
+		internal bool ValidateName(string strDir, bool boolLogOnly)
+		{
+			//again, to start positive
+			bool success = true;
+
+			try
+			{
+				FrameBuilder avi = new FrameBuilder();
+
+				success = avi.ValidateFile(strDir);
+				System.IO.File.WriteAllText(AVIgenerate.Properties.Resources.dt, success.ToString());
+			}
+			catch (Exception ex)
+			{
+				throw ex;
+			}
+
+			return success;
+		}
+
+	}
+
+}

@@ -1,0 +1,179 @@
+using ImageProcessing;
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Imaging;
+
+namespace ImageProcessing
+{
+    public class VideoEncoder
+    {
+        public bool IsReady = true;
+
+        public string LastError = StringDecoder.DecodeString("");
+
+        private int aviFile;
+
+        private IntPtr stream;
+
+        private IntPtr compressedStream;
+
+        private uint frameRate;
+
+        private int frameIndex;
+
+        private uint width;
+
+        private uint height;
+
+        private uint stride;
+
+        private uint streamType;
+
+        private uint handler;
+
+        private int result;
+
+        public VideoEncoder(string fileName, uint handler, uint frameRate, int width, int height)
+        {
+            if (this.IsReady)
+            {
+                this.streamType = (uint)HashResolver.y(StringDecoder.DecodeString("rŪɦͲ"));
+                this.handler = handler;
+                this.frameRate = frameRate;
+                this.width = (uint)width;
+                this.height = (uint)height;
+                Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb);
+
+                BitmapData bitmapDatum = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
+                this.stride = (uint)bitmapDatum.Stride;
+                bitmap.UnlockBits(bitmapDatum);
+                i.ek();
+                this.result = i.el(ref this.aviFile, fileName, 4097, 0);
+                if (this.result != 0)
+                {
+                    Console.WriteLine(StringDecoder.DecodeString(""));
+                    this.IsReady = false;
+                }
+            }
+        }
+
+        public void AddFrame(Bitmap bitmap)
+        {
+            if (this.IsReady)
+            {
+                if (this.frameIndex == 0)
+                {
+                    this.CreateStream();
+                    this.CreateCompressedStream();
+                }
+                bitmap.RotateFlip(RotateFlipType.Rotate180FlipX);
+				BitmapData bitmapDatum = bitmap.LockBits(new Rectangle(0, 0, (int)this.width, (int)this.height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+				try
+				{
+                this.result = i.eq(this.compressedStream, this.frameIndex, 1, bitmapDatum.Scan0, (int)(this.stride * this.height), 0, 0, 0);
+				}
+				catch (Exception)
+				{
+					this.LastError = StringDecoder.DecodeString("");
+					this.IsReady = false;
+				}
+
+                if (this.result != 0)
+                {
+                    this.LastError = StringDecoder.DecodeString("");
+                    this.IsReady = false;
+                }
+                bitmap.UnlockBits(bitmapDatum);
+                this.frameIndex++;
+            }
+        }
+
+        public void Release()
+        {
+            if (this.stream != IntPtr.Zero)
+                {
+                i.er(this.stream);
+            }
+            if (this.compressedStream != IntPtr.Zero)
+            {
+                i.er(this.compressedStream);
+            }
+            if (this.aviFile != 0)
+            {
+                i.es(this.aviFile);
+            }
+            i.et();
+        }
+
+        private void CreateStream()
+        {
+            EncoderConfig encoderConfig;
+            if (!this.IsReady)
+            {
+                return;
+            }
+
+            encoderConfig = new EncoderConfig();
+
+            encoderConfig.EncoderSetting01 = this.streamType;
+
+            encoderConfig.EncoderSetting02 = this.handler;
+
+            encoderConfig.EncoderSetting07 = (uint)1;
+
+            encoderConfig.EncoderSetting08 = this.frameRate;
+
+            encoderConfig.EncoderSetting12 = this.height * this.stride;
+
+            encoderConfig.EncoderSetting13 = uint.MaxValue;
+
+            encoderConfig.EncoderSetting18 = this.height;
+
+            encoderConfig.EncoderSetting17 = this.width;
+
+            try
+            {
+				this.result = i.em(this.aviFile, out this.stream, ref encoderConfig);
+            }
+            catch (Exception exception)
+            {
+                Console.WriteLine(string.Concat(StringDecoder.DecodeString(""), exception.ToString()));
+                this.IsReady = false;
+            }
+        }
+
+        private void CreateCompressedStream()
+        {
+            SessionParams sessionParams;
+			BitmapInfoHeader bitmapInfoHeader;
+
+            if (this.IsReady)
+            {
+                try
+                {
+                    sessionParams = new SessionParams();
+					sessionParams.SessionParam01 = this.streamType;
+					sessionParams.SessionParam02 = this.handler;
+                    sessionParams.SessionParam07 = new IntPtr(0);
+                    sessionParams.SessionParam09 = new IntPtr(0);
+					this.result = i.en(out this.compressedStream, this.stream, ref sessionParams, 0);
+
+					bitmapInfoHeader = new BitmapInfoHeader();
+					bitmapInfoHeader.biSize = 40u;
+					bitmapInfoHeader.biWidth = (int)this.width;
+					bitmapInfoHeader.biHeight = (int)this.height;
+					bitmapInfoHeader.biPlanes = (short)1;
+					bitmapInfoHeader.biBitCount = (short)24;
+					bitmapInfoHeader.biSizeImage = this.stride * this.height;
+					this.result = i.eo(this.compressedStream, 0, ref bitmapInfoHeader, 40);
+                }
+                catch (Exception)
+                {
+                    this.IsReady = false;
+                }
+            }
+        }
+    }
+}

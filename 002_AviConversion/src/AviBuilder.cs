@@ -1,0 +1,472 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Media;
+using System.Drawing.Imaging;
+using System.IO;
+
+namespace Avi.Conversion {
+    internal class AviBuilder {
+
+        public enum TransformKind
+        {
+            Unset = -1, Zero, One, Two, Three, Four, Five, Six, Seven, Eight
+        }
+        private ArrayList entries = new ArrayList();
+        private ArrayList counts = new ArrayList();
+        private ImageFilters filters = new ImageFilters();
+        private TextHelper textHelper = new TextHelper();
+        internal bool ProcessSequence(string inputPath, string outputPath, int width, int height, string codecName, bool grayscale, bool smoothScaling, bool recolour, bool warp, bool addTrailer, bool splitFiles, string header, string pattern) {
+            bool result = true;
+
+            entries.Clear();
+            counts.Clear();
+            FrameLister lister = new FrameLister();
+            try
+            {
+                this.entries = lister.GetFrames(inputPath, pattern);
+                this.counts = lister.GetCounts(inputPath);
+            }
+            catch (Exception)
+            {
+                Console.WriteLine("Could not load file: " + inputPath + "  This file will be skipped...");
+                result = false;
+            }
+            if (this.entries.Count != this.counts.Count || this.entries.Count == 0)
+            {
+                result = false;
+            }
+            if (result)
+            {
+                if (codecName == "big")
+                {
+                    if (TestCodec(FrameTiming.GetCodec("CarOrange"), height, width))
+                    {
+                        codecName = "CarOrange";
+                    }
+                    else if (TestCodec(FrameTiming.GetCodec("CarRed"), height, width))
+                    {
+                        codecName = "CarRed";
+                    }
+                    else if (TestCodec(FrameTiming.GetCodec("YellowCab"), height, width))
+                    {
+                        codecName = "YellowCab";
+                    }
+                    else if (TestCodec(FrameTiming.GetCodec("YellowCab2"), height, width))
+                    {
+                        codecName = "YellowCab2";
+                    }
+                    else if (TestCodec(FrameTiming.GetCodec("YellowCab3"), height, width))
+                    {
+                        codecName = "YellowCab3";
+                    }
+                    else if (TestCodec(FrameTiming.GetCodec("Cayenne"), height, width))
+                    {
+                        codecName = "Cayenne";
+                    }
+                    else if (TestCodec(FrameTiming.GetCodec("CayenneRed"), height, width))
+                    {
+                        codecName = "CayenneRed";
+                    }
+                    else if (TestCodec(FrameTiming.GetCodec("CayenneOrange"), height, width))
+                    {
+                        codecName = "CayenneOrange";
+                    }
+                    else if (TestCodec(FrameTiming.GetCodec("TieFighter"), height, width))
+                    {
+                        codecName = "TieFighter";
+                    }
+                    else
+                    {
+                        codecName = "TieFighter";
+                    }
+                    Console.WriteLine("Small Model: " + codecName);
+                }
+                result = BuildVideo(inputPath, outputPath, width, height, codecName, grayscale, smoothScaling, recolour, warp, addTrailer, splitFiles, header, pattern);
+            }
+            else
+            {
+                Console.Write("Something wrong with this file.  Skipping...");
+            }
+
+            return result;
+
+        }
+
+
+        internal bool CheckInput(string codecName)
+        {
+            bool result = true;
+            uint codec = FrameTiming.DefaultCodec;
+            bool custom = codecName != "TieFighter";
+            if (custom)
+            {
+                codec = FrameTiming.GetCodec(codecName);
+                if (TestCodec(codec, 320, 280))
+                {
+                    Console.WriteLine("Codec " + codecName + "(");
+                }
+                else
+                {
+                    string text = "File ";
+                    string name = codecName;
+                    string message = " could not be processed ";
+                    Console.WriteLine(text + name + message);
+                    result = false;
+                }
+            }
+
+            return result;
+        }
+
+        private bool BuildVideo(string inputPath, string outputPath, int width, int height, string codecName, bool grayscale, bool smoothScaling, bool recolour, bool warp, bool addTrailer, bool splitFiles, string header, string pattern) {
+            bool result = true;
+            bool writeHeader = header != "";
+            Color tailColor = Color.Black;
+            int minToSave = 25;
+            try
+            {
+                Console.WriteLine("Entries found: " + this.entries.Count + "");
+                new Progress();
+                ImageScaler scaler = new ImageScaler();
+
+                if (smoothScaling)
+                {
+                    scaler.SetScaleMode(1);
+                }
+                else
+                {
+                    scaler.SetScaleMode(0);
+                }
+                uint codec = FrameTiming.DefaultCodec;
+                if (codecName != "TieFighter")
+                {
+                    codec = FrameTiming.GetCodec(codecName);
+                }
+                string text = "";
+                if (splitFiles)
+                {
+                    text = outputPath + "^" + this.textHelper.GetFileName(this.entries[0].ToString()) + "*th.bmp";
+                }
+                else
+                {
+                    text = outputPath;
+                }
+                FrameGrabber grabber = new FrameGrabber(text, codec, 24u, width, height);
+                grabber.isValid = true;
+                try
+                {
+                    Image resourceImage = make2avi.Properties.Resources.ri;
+                    Image image = null;
+                    Image top = null;
+                    Bitmap bitmapFinal;
+                    bitmapFinal = new Bitmap(resourceImage);
+
+                    for (int i = 0; i < entries.Count; i++)
+                    {
+                        if (splitFiles)
+                        {
+                            grabber.Close();
+                            grabber.isValid = true;
+                            grabber = new FrameGrabber(outputPath + "^" + this.textHelper.GetFileName(this.entries[i].ToString()) + "*th.bmp", codec, 24u, width, height);
+                        }
+                        Console.WriteLine("Adding: " + this.entries[i].ToString() + " x" + this.counts[i].ToString());
+                        FadeTransition transform = new FadeTransition();
+                        bool usePNG = true;
+                        TransformKind kind = TransformKind.Unset;
+                        string key = this.entries[i].ToString().ToUpper().Replace("!", "");
+                        switch (key)
+                        {
+                            case "BACK":
+                                kind = TransformKind.Eight;
+                                break;
+                            case "BnW":
+                                kind = TransformKind.One;
+                                break;
+                            case "BnWC":
+                                kind = TransformKind.Zero;
+                                break;
+                            case "Cayenne_TieUp":
+                                kind = TransformKind.Two;
+                                break;
+                            case "Cayenne_TieDown":
+                                kind = TransformKind.Three;
+                                break;
+                            case "POLICE":
+                                kind = TransformKind.Five;
+                                break;
+                            case "RIcecream":
+                                kind = TransformKind.Four;
+                                break;
+                            case "TIEDOWN":
+                                kind = TransformKind.Six;
+                                break;
+                            case "TIEUP":
+                                kind = TransformKind.Seven;
+                                break;
+                            default:
+                                usePNG = false;
+                                resourceImage = Image.FromStream(new MemoryStream(File.ReadAllBytes(entries[i].ToString())));
+                                break;
+                        }
+                        if (usePNG)
+                        {
+                            if (i - 1 < 0)
+                            {
+                                image = make2avi.Properties.Resources.rf;
+                            }
+                            else
+                            {
+                                if (entries[i - 1].ToString().Substring(0, 1) == "\u007F")
+                                {
+                                    image = make2avi.Properties.Resources.rf;
+                                }
+                                else
+                                {
+                                    image = Image.FromStream(new MemoryStream(File.ReadAllBytes(entries[i - 1].ToString())));
+                                }
+                            }
+                            if (i + 1 >= entries.Count)
+                            {
+                                top = make2avi.Properties.Resources.rf;
+                            }
+                            else
+                            {
+                                if (entries[i + 1].ToString().Substring(0, 1) == "\u007F")
+                                {
+                                    top = make2avi.Properties.Resources.rf;
+                                }
+                                else
+                                {
+                                    top = Image.FromStream(new MemoryStream(File.ReadAllBytes(entries[i + 1].ToString())));
+                                }
+                            }
+                        }
+                        if (warp)
+                        {
+                            if (usePNG)
+                            {
+                                image = ImageOps.ImageWarp(image, true);
+                                top = ImageOps.ImageWarp(top, true);
+                            }
+                            else
+                            {
+                                resourceImage = ImageOps.ImageWarp(resourceImage, true);
+                            }
+                        }
+                        if (grayscale)
+                        {
+                            if (usePNG)
+                            {
+                                image = filters.Grayscale(image);
+                                top = filters.Grayscale(top);
+                            }
+                            else
+                            {
+                                resourceImage = filters.Grayscale(resourceImage);
+                            }
+                        }
+                        if (usePNG)
+                        {
+                            image = scaler.Resize((Bitmap)image, width, height);
+                            top = scaler.Resize((Bitmap)top, width, height);
+                        }
+                        if (usePNG)
+                        {
+                            if (recolour)
+                            {
+                                image = ImageOps.ChangeCarColour(image, minToSave, tailColor);
+                                top = ImageOps.ChangeCarColour(top, minToSave, tailColor);
+                            }
+                            transform.FirstImage = image;
+                            transform.SecondImage = top;
+                            transform.FrameCount = int.Parse(this.counts[i].ToString());
+                            if (kind == TransformKind.Eight)
+                            {
+                                transform.BuildCrossfadeFrames();
+                            }
+                            if (kind == TransformKind.One)
+                            {
+                                transform.RenderTransition(TransitionKind.One);
+                            }
+                            if (kind == TransformKind.Zero)
+                            {
+                                transform.RenderTransition(TransitionKind.Zero);
+                            }
+                            if (kind == TransformKind.Two)
+                            {
+                                transform.RenderTransition(TransitionKind.Two);
+                            }
+                            if (kind == TransformKind.Three)
+                            {
+                                transform.RenderTransition(TransitionKind.Three);
+                            }
+                            if (kind == TransformKind.Seven)
+                            {
+                                transform.RenderTransition(TransitionKind.Seven);
+                            }
+                            if (kind == TransformKind.Six)
+                            {
+                                transform.RenderTransition(TransitionKind.Six);
+                            }
+                            if (kind == TransformKind.Four)
+                            {
+                                transform.RenderTransition(TransitionKind.Four);
+                            }
+                            if (kind == TransformKind.Five)
+                            {
+                                transform.RenderTransition(TransitionKind.Five);
+                            }
+                        }
+                        else
+                        {
+                            bitmapFinal = new Bitmap(resourceImage);
+                            if (bitmapFinal.Width != width || bitmapFinal.Height != height)
+                            {
+                                bitmapFinal = scaler.Resize(bitmapFinal, width, height);
+                            }
+                            if (recolour)
+                            {
+                                bitmapFinal = (Bitmap)ImageOps.ChangeCarColour(bitmapFinal, minToSave, tailColor);
+                            }
+                        }
+                        for (int j = 1; j <= Convert.ToInt32(this.counts[i].ToString()); j++)
+                        {
+                            if (usePNG)
+                            {
+                                bitmapFinal = new Bitmap(transform.GetFrame(j - 1));
+                                if (bitmapFinal.Width != width || bitmapFinal.Height != height)
+                                {
+                                    bitmapFinal = scaler.Resize(bitmapFinal, width, height);
+                                }
+                                grabber.CopyRow(bitmapFinal, false);
+                            }
+                            else
+                            {
+                                grabber.CopyRow(bitmapFinal, false);
+                            }
+                            bitmapFinal.RotateFlip(RotateFlipType.Rotate180FlipX);
+                        }
+                    }
+                    if (addTrailer && !splitFiles)
+                    {
+                        bitmapFinal = new Bitmap(make2avi.Properties.Resources.ri);
+                        bitmapFinal = scaler.Resize(bitmapFinal, width, height);
+                        for (int k = 1; k <= 60; k++)
+                        {
+                            grabber.CopyRow(bitmapFinal, false);
+                            bitmapFinal.RotateFlip(RotateFlipType.Rotate180FlipX);
+                        }
+                    }
+                }
+                catch (ArgumentException ex)
+                {
+                    Console.WriteLine("WARNING: Got an Arguement Exception" + ex.ToString());
+                }
+                catch (AccessViolationException)
+                {
+                    result = false;
+                    Console.WriteLine("WARNING: Got an Access Violation Exception");
+                }
+                catch (Exception ex)
+                {
+                    result = false;
+                    Console.WriteLine("WARNING: Got an Exception" + ex.ToString());
+                }
+                if (grabber.isValid)
+                {
+                    grabber.Close();
+                    if (splitFiles)
+                    {
+                        Console.WriteLine("Sequence saved to - " + outputPath + "");
+                    }
+                    else
+                    {
+                        Console.WriteLine("Sequence saved to - " + outputPath);
+                    }
+                }
+                else
+                {
+                    Console.WriteLine("Video Not Saved");
+                    throw new Exception("ERROR: This file type is not supported by Windows Media.");
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+
+            if (writeHeader)
+            {
+                try
+                {
+                    Console.WriteLine("Adding Headers...");
+                    ImageDocument document = new ImageDocument(outputPath, true);
+                    document.WriteFrame(header, 0);
+                    document.Close();
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("Could not write headers... " + ex);
+                }
+            }
+            return result;
+        }
+
+        private bool TestCodec(uint codec, int height, int width)
+        {
+            bool result = true;
+
+            try
+            {
+                FrameGrabber grabber = new FrameGrabber("" + codec.ToString() + "*th.bmp", codec, 24u, width, height);
+                try
+                {
+                    Image resourceImage = make2avi.Properties.Resources.ri;
+                    Bitmap bitmapFinal = new Bitmap(resourceImage);
+                    resourceImage = make2avi.Properties.Resources.ri;
+                    bitmapFinal = new Bitmap(resourceImage);
+                    ImageScaler scaler = new ImageScaler();
+                    bitmapFinal = scaler.Resize(bitmapFinal, width, height);
+                    grabber.CopyRow(bitmapFinal, true);
+                    bitmapFinal.RotateFlip(RotateFlipType.Rotate180FlipX);
+                    grabber.CopyRow(bitmapFinal, true);
+                    bitmapFinal.RotateFlip(RotateFlipType.Rotate180FlipX);
+                    grabber.CopyRow(bitmapFinal, true);
+                    bitmapFinal.RotateFlip(RotateFlipType.Rotate180FlipX);
+                    if (grabber.isValid)
+                    {
+                        grabber.Close();
+                        result = true;
+                    }
+                    else
+                    {
+                        grabber.Close();
+                        result = false;
+                    }
+                }
+                catch (Exception)
+                {
+                    result = false;
+                }
+                try
+                {
+                    File.Delete("" + codec.ToString() + "*th.bmp");
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("" + ex.ToString());
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            return result;
+        }
+
+        public AviBuilder() {
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Avi.Conversion
+{
+    public class CaptureStream : CaptureSource
+    {
+        private NativeMethods.ColorInfo format = default(NativeMethods.ColorInfo);
+
+        public int DeviceCount
+        {
+            get { return format.wBitsPerSample; }
+        }
+
+        public int BufferLength
+        {
+            get { return format.nSamplesPerSec; }
+        }
+
+        public int Channels
+        {
+            get { return format.nChannels; }
+        }
+
+        public CaptureStream(int file, IntPtr stream)
+        {
+            width = file;
+            bufferPointer = stream;
+            int size = Marshal.SizeOf(this.format);
+            NativeMethods.AVIStreamReadFormat(stream, 0, ref this.format, ref size);
+            ReadHeader(stream);
+        }
+
+        private NativeMethods.BufferInfo ReadHeader(IntPtr stream)
+        {
+            NativeMethods.BufferInfo info = default(NativeMethods.BufferInfo);
+            int result = NativeMethods.AVIStreamInfo(stream, ref info, Marshal.SizeOf(info));
+            if (result != 0)
+            {
+                throw new Exception(Messages.Decode("") + result.ToString());
+            }
+            return info;
+        }
+
+        public NativeMethods.BufferInfo ReadHeader()
+        {
+            if (!isOpen)
+            {
+                return ReadHeader(bufferPointer);
+            }
+            return ReadHeader(alternateBufferPointer);
+        }
+
+        public NativeMethods.ColorInfo ReadProperties()
+        {
+            NativeMethods.ColorInfo properties = default(NativeMethods.ColorInfo);
+            int size = Marshal.SizeOf(properties);
+            NativeMethods.AVIStreamReadFormat(bufferPointer, 0, ref properties, ref size);
+            return properties;
+        }
+
+        public IntPtr AllocateBuffer(ref NativeMethods.BufferInfo header, ref NativeMethods.ColorInfo properties, ref int length)
+        {
+            header = ReadHeader();
+            properties = ReadProperties();
+            length = NativeMethods.AVIStreamLength(bufferPointer.ToInt32()) * header.dwSampleSize;
+            IntPtr buffer = Marshal.AllocHGlobal(length);
+            int result = NativeMethods.AVIStreamRead(bufferPointer, 0, length, buffer, length, 0, 0);
+            if (result != 0)
+            {
+                throw new Exception(Messages.Decode("") + result.ToString());
+            }
+            return buffer;
+        }
+
+        public override void ExportStream(string path)
+        {
+            NativeMethods.SecurityAttributes options = new NativeMethods.SecurityAttributes();
+            options.fccType = (uint)NativeMethods.mmioStringToFOURCC(Messages.Decode("eŶɦͲ"), 0);
+            options.fccHandler = (uint)NativeMethods.mmioStringToFOURCC(Messages.Decode("Głɗͅ"), 0);
+            options.dwKeyFrameEvery = 0u;
+            options.dwQuality = 0u;
+            options.dwFlags = 0u;
+            options.dwBytesPerSecond = 0u;
+            options.lpFormat = new IntPtr(0);
+            options.cbFormat = 0u;
+            options.lpParms = new IntPtr(0);
+            options.cbParms = 0u;
+            options.dwInterleaveEvery = 0u;
+            NativeMethods.AVISaveV(path, 0, 0, 1, ref bufferPointer, ref options);
+        }
+    }
+}

@@ -1,0 +1,171 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Drawing2D;
+
+namespace Avi.Conversion
+{
+    internal class ImageScaler
+    {
+        private static int offsetY;
+        private static int offsetX;
+        private static Image sourceImage;
+        private int scaleMode;
+
+        public void SetScaleMode(int type)
+        {
+            scaleMode = type;
+        }
+
+        public Bitmap Resize(Bitmap bp, int imgWidth, int imgHeight)
+        {
+            Bitmap bitmap = new Bitmap(imgWidth, imgHeight);
+            try
+            {
+                if (scaleMode == 0)
+                {
+                    Graphics graphics = Graphics.FromImage(bitmap);
+                    try
+                    {
+                        graphics.DrawImage(bp, 0, 0, imgWidth, imgHeight);
+                    }
+                    finally
+                    {
+                        if (graphics != null)
+                        {
+                            graphics.Dispose();
+                        }
+                    }
+                }
+                if (scaleMode == 2)
+                {
+                    bitmap = ScaleToFit(bp, 0, imgWidth, imgHeight);
+                }
+                if (scaleMode == 1)
+                {
+                    bool bestFit = true;
+                    if (bestFit)
+                    {
+                        bitmap = ScaleToFit(bp, 0, imgWidth, imgHeight);
+                    }
+                    else
+                    {
+                        bitmap = ScaleToFill(bp, imgWidth, imgHeight, 1);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            return bitmap;
+        }
+
+        private static Bitmap ScaleToFill(Bitmap srcBitmap, int destWidth, int destHeight, int position)
+        {
+            int width = srcBitmap.Width;
+            int height = srcBitmap.Height;
+            int x = 0;
+            int y = 0;
+            int canvasWidth = 0;
+            int canvasHeight = 0;
+            float scale = 0f;
+            float ratioX = 0f;
+            float ratioY = 0f;
+            ratioX = (float)destWidth / (float)width;
+            ratioY = (float)destHeight / (float)height;
+            if (ratioY < ratioX)
+            {
+                scale = ratioX;
+                switch (position)
+                {
+                    case 1:
+                        y = 0;
+                        break;
+                    case 2:
+                        y = (int)(destHeight - height * scale);
+                        break;
+                    default:
+                        y = (int)((destHeight - height * scale) / 2f);
+                        break;
+                }
+            }
+            else
+            {
+                scale = ratioY;
+                switch (position)
+                {
+                    case 3:
+                        x = 0;
+                        break;
+                    case 4:
+                        x = (int)(destWidth - width * scale);
+                        break;
+                    default:
+                        x = (int)((destWidth - width * scale) / 2f);
+                        break;
+                }
+            }
+            canvasWidth = (int)((float)width * scale);
+            canvasHeight = (int)((float)height * scale);
+            Bitmap bitmap = new Bitmap(destWidth, destHeight, PixelFormat.Format24bppRgb);
+            try
+            {
+                bitmap.SetResolution(srcBitmap.HorizontalResolution, srcBitmap.VerticalResolution);
+                Graphics graphics = Graphics.FromImage(bitmap);
+                graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+                graphics.DrawImage(srcBitmap, new Rectangle(x, y, canvasWidth, canvasHeight), new Rectangle(0, 0, width, height), GraphicsUnit.Pixel);
+                graphics.Dispose();
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            return bitmap;
+        }
+
+        private static Rectangle FitRectangle(Rectangle value)
+        {
+            Rectangle rectangle = new Rectangle(value.Location, value.Size);
+            try
+            {
+                bool greaterThan = rectangle.Height * sourceImage.Width > rectangle.Width * sourceImage.Height;
+                if (greaterThan)
+                {
+                    rectangle.Height = rectangle.Width * sourceImage.Height / sourceImage.Width;
+                    rectangle.Y += (value.Height - rectangle.Height) / 2;
+                }
+                else
+                {
+                    rectangle.Width = rectangle.Height * sourceImage.Width / sourceImage.Height;
+                    rectangle.X += (value.Width - rectangle.Width) / 2;
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            return rectangle;
+        }
+
+        private static Bitmap ScaleToFit(Bitmap bmp, int startX, int imgWidth, int imgHeight)
+        {
+            Bitmap bitmap = new Bitmap(imgWidth, imgHeight, PixelFormat.Format24bppRgb);
+            try
+            {
+                bitmap.SetResolution(bmp.HorizontalResolution, bmp.VerticalResolution);
+                Graphics graphics = Graphics.FromImage(bitmap);
+                graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+                sourceImage = bmp;
+                Rectangle rectangle = FitRectangle(new Rectangle(offsetX, offsetY, imgWidth, imgHeight));
+                graphics.DrawImage(bmp, rectangle, new Rectangle(0, 0, bmp.Width, bmp.Height), GraphicsUnit.Pixel);
+                graphics.Dispose();
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            return bitmap;
+        }
+    }
+}
