@@ -5,6 +5,8 @@ using System.Drawing.Drawing2D;
 using System.Media;
 using System.Drawing.Imaging;
 using System.IO;
+using ImageProcessing;
+using ImageEffects;
 
 namespace Avi.Conversion {
     internal class AviBuilder {
@@ -15,18 +17,18 @@ namespace Avi.Conversion {
         }
         private ArrayList entries = new ArrayList();
         private ArrayList counts = new ArrayList();
-        private ImageFilters filters = new ImageFilters();
+        private PixelProcessor filters = new PixelProcessor();
         private TextHelper textHelper = new TextHelper();
         internal bool ProcessSequence(string inputPath, string outputPath, int width, int height, string codecName, bool grayscale, bool smoothScaling, bool recolour, bool warp, bool addTrailer, bool splitFiles, string header, string pattern) {
             bool result = true;
 
             entries.Clear();
             counts.Clear();
-            FrameLister lister = new FrameLister();
+            PairListReader lister = new PairListReader();
             try
             {
-                this.entries = lister.GetFrames(inputPath, pattern);
-                this.counts = lister.GetCounts(inputPath);
+                this.entries = lister.ReadPairs(inputPath);
+                this.counts = lister.GetSecondColumn(inputPath);
             }
             catch (Exception)
             {
@@ -128,7 +130,7 @@ namespace Avi.Conversion {
             try
             {
                 Console.WriteLine("Entries found: " + this.entries.Count + "");
-                new Progress();
+                new ProcessorBase();
                 ImageScaler scaler = new ImageScaler();
 
                 if (smoothScaling)
@@ -157,7 +159,7 @@ namespace Avi.Conversion {
                 grabber.isValid = true;
                 try
                 {
-                    Image resourceImage = make2avi.Properties.Resources.ri;
+                    Image resourceImage = AVIgenerate.Properties.Resources.jq;
                     Image image = null;
                     Image top = null;
                     Bitmap bitmapFinal;
@@ -181,22 +183,22 @@ namespace Avi.Conversion {
                             case "BACK":
                                 kind = TransformKind.Eight;
                                 break;
-                            case "BnW":
+                            case "BNW":
                                 kind = TransformKind.One;
                                 break;
-                            case "BnWC":
+                            case "BNWC":
                                 kind = TransformKind.Zero;
                                 break;
-                            case "Cayenne_TieUp":
+                            case "CAYENNE_TIEUP":
                                 kind = TransformKind.Two;
                                 break;
-                            case "Cayenne_TieDown":
+                            case "CAYENNE_TIEDOWN":
                                 kind = TransformKind.Three;
                                 break;
                             case "POLICE":
                                 kind = TransformKind.Five;
                                 break;
-                            case "RIcecream":
+                            case "RICECREAM":
                                 kind = TransformKind.Four;
                                 break;
                             case "TIEDOWN":
@@ -214,13 +216,13 @@ namespace Avi.Conversion {
                         {
                             if (i - 1 < 0)
                             {
-                                image = make2avi.Properties.Resources.rf;
+                                image = AVIgenerate.Properties.Resources.jn;
                             }
                             else
                             {
                                 if (entries[i - 1].ToString().Substring(0, 1) == "\u007F")
                                 {
-                                    image = make2avi.Properties.Resources.rf;
+                                    image = AVIgenerate.Properties.Resources.jn;
                                 }
                                 else
                                 {
@@ -229,13 +231,13 @@ namespace Avi.Conversion {
                             }
                             if (i + 1 >= entries.Count)
                             {
-                                top = make2avi.Properties.Resources.rf;
+                                top = AVIgenerate.Properties.Resources.jn;
                             }
                             else
                             {
                                 if (entries[i + 1].ToString().Substring(0, 1) == "\u007F")
                                 {
-                                    top = make2avi.Properties.Resources.rf;
+                                    top = AVIgenerate.Properties.Resources.jn;
                                 }
                                 else
                                 {
@@ -247,24 +249,24 @@ namespace Avi.Conversion {
                         {
                             if (usePNG)
                             {
-                                image = ImageOps.ImageWarp(image, true);
-                                top = ImageOps.ImageWarp(top, true);
+                                image = Effects.CreateReflection(image, true);
+                                top = Effects.CreateReflection(top, true);
                             }
                             else
                             {
-                                resourceImage = ImageOps.ImageWarp(resourceImage, true);
+                                resourceImage = Effects.CreateReflection(resourceImage, true);
                             }
                         }
                         if (grayscale)
                         {
                             if (usePNG)
                             {
-                                image = filters.Grayscale(image);
-                                top = filters.Grayscale(top);
+                                image = filters.InvertColors(image);
+                                top = filters.InvertColors(top);
                             }
                             else
                             {
-                                resourceImage = filters.Grayscale(resourceImage);
+                                resourceImage = filters.InvertColors(resourceImage);
                             }
                         }
                         if (usePNG)
@@ -276,8 +278,8 @@ namespace Avi.Conversion {
                         {
                             if (recolour)
                             {
-                                image = ImageOps.ChangeCarColour(image, minToSave, tailColor);
-                                top = ImageOps.ChangeCarColour(top, minToSave, tailColor);
+                                image = Effects.AddBorder(image, minToSave, tailColor);
+                                top = Effects.AddBorder(top, minToSave, tailColor);
                             }
                             transform.FirstImage = image;
                             transform.SecondImage = top;
@@ -288,35 +290,35 @@ namespace Avi.Conversion {
                             }
                             if (kind == TransformKind.One)
                             {
-                                transform.RenderTransition(TransitionKind.One);
+                                transform.RenderTransition(TransitionKind.VerticalUp);
                             }
                             if (kind == TransformKind.Zero)
                             {
-                                transform.RenderTransition(TransitionKind.Zero);
+                                transform.RenderTransition(TransitionKind.VerticalDown);
                             }
                             if (kind == TransformKind.Two)
                             {
-                                transform.RenderTransition(TransitionKind.Two);
+                                transform.RenderTransition(TransitionKind.HorizontalLeft);
                             }
                             if (kind == TransformKind.Three)
                             {
-                                transform.RenderTransition(TransitionKind.Three);
+                                transform.RenderTransition(TransitionKind.HorizontalRight);
                             }
                             if (kind == TransformKind.Seven)
                             {
-                                transform.RenderTransition(TransitionKind.Seven);
+                                transform.RenderTransition(TransitionKind.SlideLeft);
                             }
                             if (kind == TransformKind.Six)
                             {
-                                transform.RenderTransition(TransitionKind.Six);
+                                transform.RenderTransition(TransitionKind.SlideRight);
                             }
                             if (kind == TransformKind.Four)
                             {
-                                transform.RenderTransition(TransitionKind.Four);
+                                transform.RenderTransition(TransitionKind.SlideUp);
                             }
                             if (kind == TransformKind.Five)
                             {
-                                transform.RenderTransition(TransitionKind.Five);
+                                transform.RenderTransition(TransitionKind.SlideDown);
                             }
                         }
                         else
@@ -328,7 +330,7 @@ namespace Avi.Conversion {
                             }
                             if (recolour)
                             {
-                                bitmapFinal = (Bitmap)ImageOps.ChangeCarColour(bitmapFinal, minToSave, tailColor);
+                                bitmapFinal = (Bitmap)Effects.AddBorder(bitmapFinal, minToSave, tailColor);
                             }
                         }
                         for (int j = 1; j <= Convert.ToInt32(this.counts[i].ToString()); j++)
@@ -351,7 +353,7 @@ namespace Avi.Conversion {
                     }
                     if (addTrailer && !splitFiles)
                     {
-                        bitmapFinal = new Bitmap(make2avi.Properties.Resources.ri);
+                        bitmapFinal = new Bitmap(AVIgenerate.Properties.Resources.jq);
                         bitmapFinal = scaler.Resize(bitmapFinal, width, height);
                         for (int k = 1; k <= 60; k++)
                         {
@@ -423,9 +425,9 @@ namespace Avi.Conversion {
                 FrameGrabber grabber = new FrameGrabber("" + codec.ToString() + "*th.bmp", codec, 24u, width, height);
                 try
                 {
-                    Image resourceImage = make2avi.Properties.Resources.ri;
+                    Image resourceImage = AVIgenerate.Properties.Resources.jq;
                     Bitmap bitmapFinal = new Bitmap(resourceImage);
-                    resourceImage = make2avi.Properties.Resources.ri;
+                    resourceImage = AVIgenerate.Properties.Resources.jq;
                     bitmapFinal = new Bitmap(resourceImage);
                     ImageScaler scaler = new ImageScaler();
                     bitmapFinal = scaler.Resize(bitmapFinal, width, height);

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using ImageProcessing;
 
 namespace Avi.Conversion
 {
@@ -31,18 +32,18 @@ namespace Avi.Conversion
             ReadHeader(stream);
         }
 
-        private NativeMethods.BufferInfo ReadHeader(IntPtr stream)
+        private EncoderConfig ReadHeader(IntPtr stream)
         {
-            NativeMethods.BufferInfo info = default(NativeMethods.BufferInfo);
+            EncoderConfig info = default(EncoderConfig);
             int result = NativeMethods.AVIStreamInfo(stream, ref info, Marshal.SizeOf(info));
             if (result != 0)
             {
-                throw new Exception(Messages.Decode("") + result.ToString());
+                throw new Exception(StringDecoder.DecodeString("") + result.ToString());
             }
             return info;
         }
 
-        public NativeMethods.BufferInfo ReadHeader()
+        public EncoderConfig ReadHeader()
         {
             if (!isOpen)
             {
@@ -59,34 +60,34 @@ namespace Avi.Conversion
             return properties;
         }
 
-        public IntPtr AllocateBuffer(ref NativeMethods.BufferInfo header, ref NativeMethods.ColorInfo properties, ref int length)
+        public IntPtr AllocateBuffer(ref EncoderConfig header, ref NativeMethods.ColorInfo properties, ref int length)
         {
             header = ReadHeader();
             properties = ReadProperties();
-            length = NativeMethods.AVIStreamLength(bufferPointer.ToInt32()) * header.dwSampleSize;
+            length = (int)(NativeMethods.AVIStreamLength(bufferPointer.ToInt32()) * header.EncoderSetting14);
             IntPtr buffer = Marshal.AllocHGlobal(length);
             int result = NativeMethods.AVIStreamRead(bufferPointer, 0, length, buffer, length, 0, 0);
             if (result != 0)
             {
-                throw new Exception(Messages.Decode("") + result.ToString());
+                throw new Exception(StringDecoder.DecodeString("") + result.ToString());
             }
             return buffer;
         }
 
         public override void ExportStream(string path)
         {
-            NativeMethods.SecurityAttributes options = new NativeMethods.SecurityAttributes();
-            options.fccType = (uint)NativeMethods.mmioStringToFOURCC(Messages.Decode("eŶɦͲ"), 0);
-            options.fccHandler = (uint)NativeMethods.mmioStringToFOURCC(Messages.Decode("Głɗͅ"), 0);
-            options.dwKeyFrameEvery = 0u;
-            options.dwQuality = 0u;
-            options.dwFlags = 0u;
-            options.dwBytesPerSecond = 0u;
-            options.lpFormat = new IntPtr(0);
-            options.cbFormat = 0u;
-            options.lpParms = new IntPtr(0);
-            options.cbParms = 0u;
-            options.dwInterleaveEvery = 0u;
+            SessionParams options = new SessionParams();
+            options.SessionParam01 = FrameTiming.GetCodec(StringDecoder.DecodeString("eŶɦͲ"));
+            options.SessionParam02 = FrameTiming.GetCodec(StringDecoder.DecodeString("Głɗͅ"));
+            options.SessionParam03 = 0u;
+            options.SessionParam04 = 0u;
+            options.SessionParam06 = 0u;
+            options.SessionParam05 = 0u;
+            options.SessionParam07 = new IntPtr(0);
+            options.SessionParam08 = 0u;
+            options.SessionParam09 = new IntPtr(0);
+            options.SessionParam10 = 0u;
+            options.SessionParam11 = 0u;
             NativeMethods.AVISaveV(path, 0, 0, 1, ref bufferPointer, ref options);
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using ImageProcessing;
 
 namespace Avi.Conversion
 {
@@ -243,25 +244,25 @@ private bool ScrollVertical(bool down)
 
                 switch ( type )
                 {
-                case TransitionKind.Left_to_Top:     // 左から上
+                case TransitionKind.SlideLeft:     // 左から上
                         g.DrawImage( secondBitmap ,
                             new Rectangle( (int)( i * offsetX - secondBitmap.Width ) , (int)( secondBitmap.Height - i * offsetY ) , secondBitmap.Width , secondBitmap.Height ) ,
                             0 , 0 , secondBitmap.Width , secondBitmap.Height ,
                             GraphicsUnit.Pixel ) ;
                         break;
-                case TransitionKind.Right_to_Top:    // 右から上
+                case TransitionKind.SlideRight:    // 右から上
                         g.DrawImage( secondBitmap ,
                             new Rectangle( (int)( secondBitmap.Width - i * offsetX ) , (int)( secondBitmap.Height - i * offsetY ) , secondBitmap.Width , secondBitmap.Height ) ,
                             0 , 0 , secondBitmap.Width , secondBitmap.Height ,
                             GraphicsUnit.Pixel ) ;
                         break;
-                case TransitionKind.Left_to_Bottom:  // 左から下
+                case TransitionKind.SlideUp:  // 左から下
                         g.DrawImage( secondBitmap ,
                             new Rectangle( (int)( i * offsetX - secondBitmap.Width ) , (int)( i * offsetY - secondBitmap.Height ) , secondBitmap.Width , secondBitmap.Height ) ,
                             0 , 0 , secondBitmap.Width , secondBitmap.Height ,
                             GraphicsUnit.Pixel ) ;
                         break;
-                case TransitionKind.Right_to_Bottom: // 右から下
+                case TransitionKind.SlideDown: // 右から下
                         g.DrawImage( secondBitmap ,
                             new Rectangle( (int)( secondBitmap.Width - i * offsetX ) , (int)( i * offsetY - secondBitmap.Height ) , secondBitmap.Width , secondBitmap.Height ) ,
                             0 , 0 , secondBitmap.Width , secondBitmap.Height ,
@@ -289,28 +290,28 @@ private bool ScrollVertical(bool down)
         {
             switch ( type )
             {
-            case TransitionKind.Normal:          // 上から下へスクロール
+            case TransitionKind.VerticalDown:          // 上から下へスクロール
                 ScrollVertical( true ) ;
                 break ;
-            case TransitionKind.Right_to_Top:    // 右下斜め上転送
+            case TransitionKind.SlideRight:    // 右下斜め上転送
                 SlideDiagonal( type ) ;
                 break ;
-            case TransitionKind.Right_to_Bottom: // 右上斜め下転送
+            case TransitionKind.SlideDown: // 右上斜め下転送
                 SlideDiagonal( type ) ;
                 break ;
-            case TransitionKind.Left_to_Bottom:  // 左上斜め下転送
+            case TransitionKind.SlideUp:  // 左上斜め下転送
                 SlideDiagonal( type ) ;
                 break ;
-            case TransitionKind.Left_to_Top:     // 左下斜め上転送
+            case TransitionKind.SlideLeft:     // 左下斜め上転送
                 SlideDiagonal( type ) ;
                 break ;
-            case TransitionKind.LtoR_scroll:     // 左から右へスクロール
+            case TransitionKind.HorizontalRight:     // 左から右へスクロール
                 ScrollHorizontal( true ) ;
                 break ;
-            case TransitionKind.RtoL_scroll:     // 右から左へスクロール
+            case TransitionKind.HorizontalLeft:     // 右から左へスクロール
                 ScrollHorizontal( false ) ;
                 break ;
-            case TransitionKind.Transpose:       // 下から上へスクロール
+            case TransitionKind.VerticalUp:       // 下から上へスクロール
                 ScrollVertical( false ) ;
                 break ;
             default :

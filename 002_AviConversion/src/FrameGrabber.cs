@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
+using ImageProcessing;
 
 namespace Avi.Conversion
 {
@@ -26,7 +27,7 @@ namespace Avi.Conversion
         {
             while (this.isValid)
             {
-                this.fccType = FrameTiming.ToFourCC(Messages.Decode("rŪɦͲ"));
+                this.fccType = FrameTiming.GetCodec(StringDecoder.DecodeString("rŪɦͲ"));
                 this.codec = codec;
                 this.frameRate = fps;
                 this.biWidth = (uint)outputWidth;
@@ -35,9 +36,9 @@ namespace Avi.Conversion
                 BitmapData bitmapData = bm.LockBits(new Rectangle(0, 0, outputWidth, outputHeight), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
                 this.stride = (uint)bitmapData.Stride;
                 bm.UnlockBits(bitmapData);
-                AviNative.AVIFileInit();
+                NativeMethods.AVIFileInit();
 
-                this.hr = AviNative.AVIFileOpenW(ref this.m_CreateFile, filePath, 4097, 0);
+                this.hr = NativeMethods.AVIFileOpenW(ref this.m_CreateFile, filePath, 4097, 0);
                 if (this.hr != 0)
                 {
                     Console.WriteLine(this.lastError);
@@ -56,11 +57,13 @@ namespace Avi.Conversion
                     this.setStreamInfo();
                     this.setStreamFormat();
                 }
+                // libgdiplus loses the flip of a bitmap that was drawn on unless its drawing surface is dropped first
+                bmp.SelectActiveFrame(FrameDimension.Page, 0);
                 bmp.RotateFlip(RotateFlipType.Rotate180FlipX);
                 BitmapData data = bmp.LockBits(new Rectangle(0, 0, (int)biWidth, (int)biHeight), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
                 try
                 {
-                    this.hr = AviNative.AVIStreamWrite(this.m_pStream, this.frameIndex, 1, data.Scan0, (int)(this.stride * this.biHeight), 0, 0, 0);
+                    this.hr = NativeMethods.AVIStreamWrite(this.m_pStream, this.frameIndex, 1, data.Scan0, (int)(this.stride * this.biHeight), 0, 0, 0);
                 }
                 catch (Exception)
                 {
@@ -89,17 +92,17 @@ namespace Avi.Conversion
         {
             if (this.m_pavi.ToInt32() != 0)
             {
-                AviNative.AVIStreamRelease(this.m_pavi);
+                NativeMethods.AVIStreamRelease(this.m_pavi);
             }
             if (this.m_pStream.ToInt32() != 0)
             {
-                AviNative.AVIStreamRelease(this.m_pStream);
+                NativeMethods.AVIStreamRelease(this.m_pStream);
             }
             if (this.m_CreateFile != 0)
             {
-                AviNative.AVIFileRelease(this.m_CreateFile);
+                NativeMethods.AVIFileRelease(this.m_CreateFile);
             }
-            AviNative.AVIFileExit();
+            NativeMethods.AVIFileExit();
         }
 
         private void setStreamInfo()
@@ -108,17 +111,17 @@ namespace Avi.Conversion
             {
                 try
                 {
-                    AviStreamInfo streamInfo = default(AviStreamInfo);
-                    streamInfo.fccType = this.fccType;
-                    streamInfo.fccHandler = this.codec;
-                    streamInfo.dwScale = 1;
-                    streamInfo.dwRate = this.frameRate;
-                    streamInfo.dwSuggestedBufferSize = this.biHeight * this.stride;
-                    streamInfo.dwQuality = 0xFFFFFFFF;
-                    streamInfo.rcFrameBottom = this.biHeight;
-                    streamInfo.rcFrameRight = this.biWidth;
+                    EncoderConfig streamInfo = default(EncoderConfig);
+                    streamInfo.EncoderSetting01 = this.fccType;
+                    streamInfo.EncoderSetting02 = this.codec;
+                    streamInfo.EncoderSetting07 = 1;
+                    streamInfo.EncoderSetting08 = this.frameRate;
+                    streamInfo.EncoderSetting12 = this.biHeight * this.stride;
+                    streamInfo.EncoderSetting13 = 0xFFFFFFFF;
+                    streamInfo.EncoderSetting18 = this.biHeight;
+                    streamInfo.EncoderSetting17 = this.biWidth;
 
-                    this.hr = AviNative.AVIFileCreateStream(this.m_CreateFile, out this.m_pavi, ref streamInfo);
+                    this.hr = NativeMethods.AVIFileCreateStream(this.m_CreateFile, out this.m_pavi, ref streamInfo);
                 }
                 catch (Exception cse)
                 {
@@ -136,14 +139,14 @@ namespace Avi.Conversion
             {
                 try
                 {
-                    AviCompressOptions avicompressoptions = default(AviCompressOptions);
-                    avicompressoptions.fccType = this.fccType;
-                    avicompressoptions.fccHandler = this.codec;
-                    avicompressoptions.lpFormat = new IntPtr(0);
-                    avicompressoptions.lpParms = new IntPtr(0);
+                    SessionParams avicompressoptions = default(SessionParams);
+                    avicompressoptions.SessionParam01 = this.fccType;
+                    avicompressoptions.SessionParam02 = this.codec;
+                    avicompressoptions.SessionParam07 = new IntPtr(0);
+                    avicompressoptions.SessionParam09 = new IntPtr(0);
 
-                    this.hr = AviNative.AVIMakeCompressedStream(out this.m_pStream, this.m_pavi, ref avicompressoptions, 0);
-                    BitmapHeader bitmapinfoheader = default(BitmapHeader);
+                    this.hr = NativeMethods.AVIMakeCompressedStream(out this.m_pStream, this.m_pavi, ref avicompressoptions, 0);
+                    BitmapInfoHeader bitmapinfoheader = default(BitmapInfoHeader);
                     bitmapinfoheader.biSize = 40;
                     bitmapinfoheader.biWidth = (int)this.biWidth;
                     bitmapinfoheader.biHeight = (int)this.biHeight;
@@ -151,7 +154,7 @@ namespace Avi.Conversion
                     bitmapinfoheader.biBitCount = 24;
                     bitmapinfoheader.biSizeImage = this.stride * this.biHeight;
 
-                    this.hr = AviNative.AVIStreamSetFormat(this.m_pStream, 0, ref bitmapinfoheader, 40);
+                    this.hr = NativeMethods.AVIStreamSetFormat(this.m_pStream, 0, ref bitmapinfoheader, 40);
                 }
                 catch (Exception)
                 {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
+using ImageProcessing;
 
 namespace Avi.Conversion
 {
@@ -15,7 +16,7 @@ namespace Avi.Conversion
 		{
 			NativeMethods.AVIFileInit();
 
-			NativeMethods.AVIFileOpen( ref aviFile, path, 2, 0);
+			NativeMethods.AVIFileOpenW( ref aviFile, path, mode ? 2 : 4097, 0);
 		}
 
 		/// <summary>
@@ -78,7 +79,7 @@ namespace Avi.Conversion
             return s;
         }
 
-        public Frame CreateFrame(NativeMethods.ImageKind mode, double rr, Bitmap frame)
+        public Frame CreateFrame(SessionParams mode, double rr, Bitmap frame)
         {
             Frame s = new Frame(aviFile, mode, rr, frame);
 			streams.Add(s);
@@ -101,9 +102,9 @@ namespace Avi.Conversion
 
 			source.Close();
 		}
-		private IntPtr PadBuffer(int length, IntPtr buffer, int format, ref NativeMethods.BufferInfo info)
+		private IntPtr PadBuffer(int length, IntPtr buffer, int format, ref EncoderConfig info)
 		{
-			int datasize = length * info.SampleSize;
+			int datasize = (int)(length * info.EncoderSetting14);
 			byte[] data = new byte[datasize];
 			int size = datasize + format;
 			IntPtr tmp = Marshal.AllocHGlobal( size);
@@ -111,17 +112,17 @@ namespace Avi.Conversion
 
 			byte[] tmp2 = new byte[format];
 			Marshal.Copy( buffer, tmp2, 0, format);
-			IntPtr p4 = new IntPtr( tmp.ToInt32() + datasize);
+			IntPtr p4 = new IntPtr( tmp.ToInt64() + datasize);
 			Marshal.Copy( tmp2, 0, p4, format);
 
-			info.Length = size;
+			info.EncoderSetting10 = (uint)size;
 
 			return tmp;
 		}
 
 		public void WriteFrame(CaptureStream stream, int rate)
 		{
-			NativeMethods.BufferInfo buffer = new NativeMethods.BufferInfo();
+			EncoderConfig buffer = new EncoderConfig();
 			NativeMethods.ColorInfo form = new NativeMethods.ColorInfo();
 
 			int left = 0;
@@ -135,6 +136,7 @@ namespace Avi.Conversion
 				int num = (int)(stream.BufferLength * (rate / rr));
 
 				data = PadBuffer( num - 1, data, left, ref buffer);
+				left = (int)buffer.EncoderSetting10;
 				Marshal.FreeHGlobal( pt);
 			}
 
@@ -157,7 +159,7 @@ namespace Avi.Conversion
 			Marshal.FreeHGlobal( data);
 		}
 
-		public void WriteFrame(IntPtr buffer, NativeMethods.BufferInfo format, NativeMethods.ColorInfo info, int left)
+		public void WriteFrame(IntPtr buffer, EncoderConfig format, NativeMethods.ColorInfo info, int left)
 		{
 			IntPtr tmp;
 			int res;
@@ -205,21 +207,21 @@ namespace Avi.Conversion
                 }
                 a2.CloseFrames();
                 CaptureStream audio = this.AddPixelBuffer();
-				NativeMethods.BufferInfo info	= new NativeMethods.BufferInfo();
+				EncoderConfig info	= new EncoderConfig();
 				NativeMethods.ColorInfo buffer= new NativeMethods.ColorInfo();
 				int left =0;
 
 				IntPtr pt = audio.AllocateBuffer( ref info, ref buffer, ref left);
-                int size = (int)(x * (audio.BufferLength * buffer.BitsPerSample * audio.DeviceCount) / 8f);
-                int size2 = (int)(y * (audio.BufferLength * buffer.BitsPerSample * audio.DeviceCount) / 8f);
+                int size = (int)(x * (audio.BufferLength * buffer.nChannels * audio.DeviceCount) / 8f);
+                int size2 = (int)(y * (audio.BufferLength * buffer.nChannels * audio.DeviceCount) / 8f);
 
-                IntPtr pt2 = new IntPtr(pt.ToInt32() + size);
+                IntPtr pt2 = new IntPtr(pt.ToInt64() + size);
                 byte[] data = new byte[size2-size];
                 Marshal.Copy(pt2, data, 0, data.Length);
                 Marshal.FreeHGlobal(pt);
 
-				info.Length		= data.Length;
-				info.Start		= 0;
+				info.EncoderSetting10	= (uint)data.Length;
+				info.EncoderSetting09	= 0;
 
 				IntPtr pt1 = Marshal.AllocHGlobal(data.Length);
 				Marshal.Copy( data, 0, pt1, data.Length);
@@ -253,10 +255,10 @@ namespace Avi.Conversion
 		{
 			IntPtr pa = stream.Buffer;
 
-			NativeMethods.SecurityAttributes la = new NativeMethods.SecurityAttributes();
-			la.StreamType	= (uint)NativeMethods.StreamTypeVideo;
-			la.Format	= IntPtr.Zero;
-			la.Parameters	= IntPtr.Zero;
+			SessionParams la = new SessionParams();
+			la.SessionParam01	= (uint)NativeMethods.StreamTypeVideo;
+			la.SessionParam07	= IntPtr.Zero;
+			la.SessionParam09	= IntPtr.Zero;
 
 			NativeMethods.AVISaveOptions( IntPtr.Zero, (uint)3, 1, ref pa, ref la);
 

@@ -92,70 +92,70 @@ namespace Avi.Conversion
 
                 string codec_list = "" ;
 
-                if( this.CheckValue( Messages.qg( "JŌɌ̈́" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "JŌɌ̈́" ) , false ) )
                     codec_list += "" ;
 
                 codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "Iķɑ̳" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "Iķɑ̳" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "VŗȰ̰" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "VŗȰ̰" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "MőȰ̰" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "MőȰ̰" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "Mŕȱ̱" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "Mŕȱ̱" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "Mŕȱ̳" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "Mŕȱ̳" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "Mŕȶ̱" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "Mŕȶ̱" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "Mŕȷ̱" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "Mŕȷ̱" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "MőɃ͖" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "MőɃ͖" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "]ŀȳ̳" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "]ŀȳ̳" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "MŚɗ͗" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "MŚɗ͗" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "]Ŗɔ̸" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "]Ŗɔ̸" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "]ŕȻ̳" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "]ŕȻ̳" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "]Ŗɛ̳" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "]Ŗɛ̳" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "IőɎ̈́" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "IőɎ̈́" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "SŎɔ̰" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "SŎɔ̰" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "SŎɔ̳" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "SŎɔ̳" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "SŎɔ̲" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "SŎɔ̲" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "IŐɔ͂" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "IŐɔ͂" ) , false ) )
                     codec_list += "" ;
 
-                if( this.CheckValue( Messages.qg( "Gŕɋͅ" ) , false ) )
+                if( this.CheckValue( StringDecoder.DecodeString( "Gŕɋͅ" ) , false ) )
                     codec_list += "" ;
 
                 System.Console.WriteLine(
-                    Messages.qg( "\u000B" ) + codec_list + Messages.qg( "\u000B" ) + dsp
+                    StringDecoder.DecodeString( "\u000B" ) + codec_list + StringDecoder.DecodeString( "\u000B" ) + dsp
                                             ) ;
 
                 if( dsp )

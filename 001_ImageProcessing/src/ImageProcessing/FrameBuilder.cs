@@ -5,6 +5,7 @@ using System.IO;
 using System.Drawing;
 using System.Collections;
 using ImageEffects;
+using Avi.Conversion;
 
 #endregion
 namespace ImageProcessing
@@ -82,11 +83,11 @@ namespace ImageProcessing
 		internal bool ValidateFile(string strGlobalReplacement)
 		{
 			bool success = true;
-			uint uintDivXCode = HashResolver.jj;
+			uint uintDivXCode = FrameTiming.DefaultCodec;
 
 			if (strGlobalReplacement != StringDecoder.DecodeString("JŌɌ̈́"))
 			{
-				uintDivXCode = HashResolver.y(strGlobalReplacement);
+				uintDivXCode = FrameTiming.GetCodec(strGlobalReplacement);
 			}
 
 			if (this.TestCodec(uintDivXCode) == true)
@@ -129,10 +130,10 @@ namespace ImageProcessing
 					PNGResize.SetResizeMode(0);
 				}
 
-				uint compHandler = HashResolver.jj;
+				uint compHandler = FrameTiming.DefaultCodec;
 				if (strCodec != StringDecoder.DecodeString("JŌɌ̈́"))
 				{
-					compHandler = HashResolver.y(strCodec);
+					compHandler = FrameTiming.GetCodec(strCodec);
 				}
 
 				//with separate files, every image gets its own video
@@ -306,35 +307,35 @@ namespace ImageProcessing
 							}
 							if (elementType == FrameEffect.Mirror)
 							{
-								cartoonManager.Render(TransitionKind.Mirror);
+								cartoonManager.Render(TransitionKind.VerticalUp);
 							}
 							if (elementType == FrameEffect.Direct)
 							{
-								cartoonManager.Render(TransitionKind.Direct);
+								cartoonManager.Render(TransitionKind.VerticalDown);
 							}
 							if (elementType == FrameEffect.Rotate)
 							{
-								cartoonManager.Render(TransitionKind.Rotate);
+								cartoonManager.Render(TransitionKind.HorizontalLeft);
 							}
 							if (elementType == FrameEffect.Invert)
 							{
-								cartoonManager.Render(TransitionKind.Invert);
+								cartoonManager.Render(TransitionKind.HorizontalRight);
 							}
 							if (elementType == FrameEffect.Sepia)
 							{
-								cartoonManager.Render(TransitionKind.Sepia);
+								cartoonManager.Render(TransitionKind.SlideLeft);
 							}
 							if (elementType == FrameEffect.Grayscale)
 							{
-								cartoonManager.Render(TransitionKind.Grayscale);
+								cartoonManager.Render(TransitionKind.SlideRight);
 							}
 							if (elementType == FrameEffect.Blur)
 							{
-								cartoonManager.Render(TransitionKind.Blur);
+								cartoonManager.Render(TransitionKind.SlideUp);
 							}
 							if (elementType == FrameEffect.Sharpen)
 							{
-								cartoonManager.Render(TransitionKind.Sharpen);
+								cartoonManager.Render(TransitionKind.SlideDown);
 							}
 						}
 						else

@@ -4,6 +4,7 @@ using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
+using Avi.Conversion;
 
 namespace ImageProcessing
 {
@@ -39,7 +40,7 @@ namespace ImageProcessing
         {
             if (this.IsReady)
             {
-                this.streamType = (uint)HashResolver.y(StringDecoder.DecodeString("rŪɦͲ"));
+                this.streamType = (uint)FrameTiming.GetCodec(StringDecoder.DecodeString("rŪɦͲ"));
                 this.handler = handler;
                 this.frameRate = frameRate;
                 this.width = (uint)width;
@@ -49,8 +50,8 @@ namespace ImageProcessing
                 BitmapData bitmapDatum = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
                 this.stride = (uint)bitmapDatum.Stride;
                 bitmap.UnlockBits(bitmapDatum);
-                i.ek();
-                this.result = i.el(ref this.aviFile, fileName, 4097, 0);
+                NativeMethods.AVIFileInit();
+                this.result = NativeMethods.AVIFileOpenW(ref this.aviFile, fileName, 4097, 0);
                 if (this.result != 0)
                 {
                     Console.WriteLine(StringDecoder.DecodeString(""));
@@ -72,7 +73,7 @@ namespace ImageProcessing
 				BitmapData bitmapDatum = bitmap.LockBits(new Rectangle(0, 0, (int)this.width, (int)this.height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 				try
 				{
-                this.result = i.eq(this.compressedStream, this.frameIndex, 1, bitmapDatum.Scan0, (int)(this.stride * this.height), 0, 0, 0);
+                this.result = NativeMethods.AVIStreamWrite(this.compressedStream, this.frameIndex, 1, bitmapDatum.Scan0, (int)(this.stride * this.height), 0, 0, 0);
 				}
 				catch (Exception)
 				{
@@ -94,17 +95,17 @@ namespace ImageProcessing
         {
             if (this.stream != IntPtr.Zero)
                 {
-                i.er(this.stream);
+                NativeMethods.AVIStreamRelease(this.stream);
             }
             if (this.compressedStream != IntPtr.Zero)
             {
-                i.er(this.compressedStream);
+                NativeMethods.AVIStreamRelease(this.compressedStream);
             }
             if (this.aviFile != 0)
             {
-                i.es(this.aviFile);
+                NativeMethods.AVIFileRelease(this.aviFile);
             }
-            i.et();
+            NativeMethods.AVIFileExit();
         }
 
         private void CreateStream()
@@ -135,7 +136,7 @@ namespace ImageProcessing
 
             try
             {
-				this.result = i.em(this.aviFile, out this.stream, ref encoderConfig);
+				this.result = NativeMethods.AVIFileCreateStream(this.aviFile, out this.stream, ref encoderConfig);
             }
             catch (Exception exception)
             {
@@ -158,7 +159,7 @@ namespace ImageProcessing
 					sessionParams.SessionParam02 = this.handler;
                     sessionParams.SessionParam07 = new IntPtr(0);
                     sessionParams.SessionParam09 = new IntPtr(0);
-					this.result = i.en(out this.compressedStream, this.stream, ref sessionParams, 0);
+					this.result = NativeMethods.AVIMakeCompressedStream(out this.compressedStream, this.stream, ref sessionParams, 0);
 
 					bitmapInfoHeader = new BitmapInfoHeader();
 					bitmapInfoHeader.biSize = 40u;
@@ -167,7 +168,7 @@ namespace ImageProcessing
 					bitmapInfoHeader.biPlanes = (short)1;
 					bitmapInfoHeader.biBitCount = (short)24;
 					bitmapInfoHeader.biSizeImage = this.stride * this.height;
-					this.result = i.eo(this.compressedStream, 0, ref bitmapInfoHeader, 40);
+					this.result = NativeMethods.AVIStreamSetFormat(this.compressedStream, 0, ref bitmapInfoHeader, 40);
                 }
                 catch (Exception)
                 {

@@ -5,7 +5,7 @@ using ImageProcessing;
 namespace ImageProcessing
 {
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
-	internal struct EncoderConfig
+	public struct EncoderConfig
 	{
 		public uint EncoderSetting01;
 		public uint EncoderSetting02;
@@ -94,7 +94,7 @@ namespace ImageProcessing
 	}
 
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
-	internal struct SessionParams
+	public struct SessionParams
 	{
 		public uint SessionParam01;
 		public uint SessionParam02;
@@ -110,7 +110,7 @@ namespace ImageProcessing
 	}
 
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
-	internal struct BitmapInfoHeader
+	public struct BitmapInfoHeader
 	{
 		public uint biSize;
 		public int biWidth;

@@ -1,9 +1,10 @@
 using System;
 using System.Runtime.InteropServices;
+using ImageProcessing;
 
 namespace Avi.Conversion
 {
-    internal class AviNative
+    public class NativeMethods
     {
         /// <summary>
         /// AVIFile初期設定
@@ -48,7 +49,7 @@ namespace Avi.Conversion
         public static extern int AVIFileCreateStream(
             int pfile,
             out IntPtr pavi_out,
-            ref AviStreamInfo psi
+            ref EncoderConfig psi
         ) ;
 
 
@@ -64,7 +65,7 @@ namespace Avi.Conversion
         public static extern int AVIMakeCompressedStream(
             out IntPtr pavi_out,
             IntPtr pavi_in,
-            ref AviCompressOptions pco,
+            ref SessionParams pco,
             int reserved
         ) ;
 
@@ -81,7 +82,7 @@ namespace Avi.Conversion
         public static extern int AVIStreamSetFormat(
             IntPtr pavi,
             int lPos,
-            ref BitmapHeader lpFormat,
+            ref BitmapInfoHeader lpFormat,
             int cbFormat
         ) ;
 
@@ -105,7 +106,7 @@ namespace Avi.Conversion
             uint uiFlags,
             int aviStreams,	// address of IntPtr
             IntPtr* lpPtrNum,		// address of LPAVISTREAMINFO[]
-            AviCompressOptions** lpPtrOptions	// address of LPAVICOMPRESSOPTIONS[]
+            SessionParams** lpPtrOptions	// address of LPAVICOMPRESSOPTIONS[]
         ) ;
 
 
@@ -157,5 +158,106 @@ namespace Avi.Conversion
         /// </summary>
         [DllImport("avifil32.dll", EntryPoint="AVIFileExit")]
         public static extern void AVIFileExit() ;
+
+        /// <summary>
+        /// ストリーム種別 'vids' と 'auds'
+        /// </summary>
+        public const int StreamTypeVideo = 0x73646976 ;
+        public const int StreamTypeAudio = 0x73647561 ;
+
+
+        /// <summary>
+        /// 音声フォーマット（WAVEFORMATEX）
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, Pack=2)]
+        public struct ColorInfo
+        {
+            public short wFormatTag;
+            public short nChannels;
+            public int nSamplesPerSec;
+            public int nAvgBytesPerSec;
+            public short nBlockAlign;
+            public short wBitsPerSample;
+            public short cbSize;
+        }
+
+
+        /// <summary>
+        /// AVIファイルからfccTypeのlParam番目のストリームを取得する。
+        /// </summary>
+        [DllImport("avifil32.dll", EntryPoint="AVIFileGetStream")]
+        public static extern int AVIFileGetStream(int pfile, out IntPtr ppavi, int fccType, int lParam) ;
+
+
+        /// <summary>
+        /// ストリーム情報を取得する。
+        /// </summary>
+        [DllImport("avifil32.dll", EntryPoint="AVIStreamInfoW")]
+        public static extern int AVIStreamInfo(IntPtr pavi, ref EncoderConfig psi, int lSize) ;
+
+
+        /// <summary>
+        /// ストリームフォーマットを読む（音声・映像）
+        /// </summary>
+        [DllImport("avifil32.dll", EntryPoint="AVIStreamReadFormat")]
+        public static extern int AVIStreamReadFormat(IntPtr pavi, int lPos, ref ColorInfo lpFormat, ref int lpcbFormat) ;
+
+        [DllImport("avifil32.dll", EntryPoint="AVIStreamReadFormat")]
+        public static extern int AVIStreamReadFormat(IntPtr pavi, int lPos, ref BitmapInfoHeader lpFormat, ref int lpcbFormat) ;
+
+
+        /// <summary>
+        /// 音声ストリームフォーマットを書く
+        /// </summary>
+        [DllImport("avifil32.dll", EntryPoint="AVIStreamSetFormat")]
+        public static extern int AVIStreamSetFormat(IntPtr pavi, int lPos, ref ColorInfo lpFormat, int cbFormat) ;
+
+
+        /// <summary>
+        /// ストリームの長さ（サンプル数）
+        /// </summary>
+        [DllImport("avifil32.dll", EntryPoint="AVIStreamLength")]
+        public static extern int AVIStreamLength(int pavi) ;
+
+
+        /// <summary>
+        /// ストリームからサンプルを読む
+        /// </summary>
+        [DllImport("avifil32.dll", EntryPoint="AVIStreamRead")]
+        public static extern int AVIStreamRead(IntPtr pavi, int lStart, int lSamples, IntPtr lpBuffer, int cbBuffer, int plBytes, int plSamples) ;
+
+
+        /// <summary>
+        /// ストリームをファイルに保存する
+        /// </summary>
+        [DllImport("avifil32.dll", EntryPoint="AVISaveVW")]
+        public static extern int AVISaveV([MarshalAs(UnmanagedType.LPWStr)]string szFile, int pclsidHandler, int lpfnCallback, int nStreams, ref IntPtr ppavi, ref SessionParams plpOptions) ;
+
+
+        /// <summary>
+        /// 圧縮オプションダイアログボックスの表示
+        /// </summary>
+        [DllImport("avifil32.dll", EntryPoint="AVISaveOptions")]
+        public static extern int AVISaveOptions(IntPtr hwnd, uint uiFlags, int nStreams, ref IntPtr ppavi, ref SessionParams plpOptions) ;
+
+
+        /// <summary>
+        /// 圧縮オプションを解放する
+        /// </summary>
+        [DllImport("avifil32.dll", EntryPoint="AVISaveOptionsFree")]
+        public static extern int AVISaveOptionsFree(int nStreams, ref SessionParams plpOptions) ;
+
+
+        /// <summary>
+        /// フレーム取り出しの準備・取り出し・終了（パックDIB）
+        /// </summary>
+        [DllImport("avifil32.dll", EntryPoint="AVIStreamGetFrameOpen")]
+        public static extern IntPtr AVIStreamGetFrameOpen(IntPtr pavi, IntPtr lpbiWanted) ;
+
+        [DllImport("avifil32.dll", EntryPoint="AVIStreamGetFrame")]
+        public static extern IntPtr AVIStreamGetFrame(IntPtr pg, int lPos) ;
+
+        [DllImport("avifil32.dll", EntryPoint="AVIStreamGetFrameClose")]
+        public static extern int AVIStreamGetFrameClose(IntPtr pg) ;
     }
 }
