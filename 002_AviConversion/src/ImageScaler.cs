@@ -153,7 +153,9 @@ namespace Avi.Conversion
             Bitmap bitmap = new Bitmap(imgWidth, imgHeight, PixelFormat.Format24bppRgb);
             try
             {
-                bitmap.SetResolution(bmp.HorizontalResolution, bmp.VerticalResolution);
+                // libgdiplus gives a new bitmap no resolution (0), which SetResolution refuses
+                if (bmp.HorizontalResolution > 0)
+                    bitmap.SetResolution(bmp.HorizontalResolution, bmp.VerticalResolution);
                 Graphics graphics = Graphics.FromImage(bitmap);
                 graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
                 sourceImage = bmp;

@@ -8,7 +8,7 @@ namespace Avi.Conversion
     /// </summary>
     class Program
     {
-        static int Main(string[] args)
+        internal static int Main(string[] args)
         {
             bool result;
             int width, height;
