@@ -58,6 +58,8 @@ namespace AviConversion.Tests
             Near(Color.Red, frames[11].GetPixel(40, 30));
             Near(Color.Blue, frames[12].GetPixel(40, 30));
             Assert.Equal(WaveData("tone.wav").Skip(8000).Take(16000), Audio("cut.avi"));
+
+            Assert.ThrowsAny<Exception>(() => new ImageDocument("missing.avi", true));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.IO;
+using ImageProcessing;
 using Xunit;
 using static AviConversion.Tests.Workspace;
 
@@ -34,6 +35,39 @@ namespace AviConversion.Tests
             int middle = frames[3].GetPixel(40, 30).R;
             Assert.InRange(middle, 30, 225);
             Near(Color.White, frames[5].GetPixel(40, 30));
+
+            // over 100 frames the rounded step adds up to more than 255: the fade must still only grow brighter
+            List("black.png;1", "BACK;100", "white.png;1");
+            Assert.Equal(0, Start("list.txt", "long.avi", "80", "60", "TieFighter"));
+            AlwaysBrighter(Frames("long.avi"), 40, 30);
+        }
+
+        private static void AlwaysBrighter(Bitmap[] frames, int x, int y)
+        {
+            for (int i = 1; i < frames.Length; i++)
+                Assert.True(frames[i].GetPixel(x, y).G >= frames[i - 1].GetPixel(x, y).G, "frame " + i + " is darker than the one before");
+        }
+
+        [Fact]
+        public void ImageProcessingPartBuildsTheVideoAndFailsOnANonImage()
+        {
+            // a large image that -fit scales, one of the video's size, and this part's blend keyword (one of the program's hidden strings)
+            List(Image("large.png", 160, 120, Color.Red, Color.Blue) + ";1", Image("halves.png", 80, 60, Color.Red, Color.Blue) + ";1",
+                StringDecoder.DecodeString("{łɂ͆ф") + ";100", Image("white.png", 80, 60, Color.White, Color.White) + ";1");
+            Assert.True(new VerificationRunner().RunAndReport(true, "list.txt", "out.avi", 80, 60, "DIB", false, true, false, false, false, false, ""));
+
+            Bitmap[] frames = Frames("out.avi");
+            Assert.Equal(103, frames.Length);
+            foreach (Bitmap still in new[] { frames[0], frames[1] })
+            {
+                Near(Color.Red, still.GetPixel(40, 5));
+                Near(Color.Blue, still.GetPixel(40, 55));
+            }
+            AlwaysBrighter(frames, 40, 5);
+
+            File.WriteAllText("text.png", "not an image");
+            List("text.png;1");
+            Assert.False(new VerificationRunner().RunAndReport(true, "list.txt", "text.avi", 80, 60, "DIB", false, false, false, false, false, false, ""));
         }
 
         [Fact]
@@ -123,6 +157,10 @@ namespace AviConversion.Tests
         {
             List(Image("red.png", 80, 60, Color.Red, Color.Red) + ";2", "missing.png;2");
             Assert.Equal(1, Start("list.txt", "out.avi", "80", "60", "TieFighter"));
+
+            File.WriteAllText("text.png", "not an image");
+            List("red.png;2", "text.png;2");
+            Assert.Equal(1, Start("list.txt", "text.avi", "80", "60", "TieFighter"));
 
             List();
             Assert.Equal(1, Start("list.txt", "empty.avi", "80", "60", "TieFighter"));

@@ -337,6 +337,7 @@ namespace Avi.Conversion {
                         {
                             if (usePNG)
                             {
+                                bitmapFinal.Dispose();
                                 bitmapFinal = new Bitmap(transform.GetFrame(j - 1));
                                 if (bitmapFinal.Width != width || bitmapFinal.Height != height)
                                 {
@@ -364,6 +365,7 @@ namespace Avi.Conversion {
                 }
                 catch (ArgumentException ex)
                 {
+                    result = false;
                     Console.WriteLine("WARNING: Got an Arguement Exception" + ex.ToString());
                 }
                 catch (AccessViolationException)
@@ -450,6 +452,7 @@ namespace Avi.Conversion {
                 }
                 catch (Exception)
                 {
+                    grabber.Close();
                     result = false;
                 }
                 try

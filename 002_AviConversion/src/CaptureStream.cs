@@ -69,6 +69,7 @@ namespace Avi.Conversion
             int result = NativeMethods.AVIStreamRead(bufferPointer, 0, length, buffer, length, 0, 0);
             if (result != 0)
             {
+                Marshal.FreeHGlobal(buffer);
                 throw new Exception(StringDecoder.DecodeString("") + result.ToString());
             }
             return buffer;

@@ -110,7 +110,7 @@ namespace Avi.Conversion
                     new Rectangle(0, 0, firstBitmap.Width, firstBitmap.Height),
                 ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb );
 
-                discount -= fg ;
+                discount = Math.Max( discount - fg , 0 ) ;
                 if (i == FrameCount - 2) discount = 0 ;
             }
 
@@ -119,6 +119,7 @@ namespace Avi.Conversion
             secondBitmap.UnlockBits(m1) ;
 
             backImg.UnlockBits(m2) ;
+            backImg.Dispose() ;
 
             return true ;
 
@@ -169,6 +170,8 @@ private bool ScrollVertical(bool down)
                         0, 0, firstBitmap.Width, firstBitmap.Height,
                         GraphicsUnit.Pixel ) ;
             frames[ frameCount - 1 ] = (Image)backImg.Clone() ;
+            g.Dispose() ;
+            backImg.Dispose() ;
 
             return true ;
 
@@ -220,6 +223,8 @@ private bool ScrollVertical(bool down)
                         0 , 0 , firstBitmap.Width , firstBitmap.Height ,
                         GraphicsUnit.Pixel ) ;
             frames[ frameCount - 1 ] = (Image)backImg.Clone() ;
+            g.Dispose() ;
+            backImg.Dispose() ;
 
             return true ;
         }
@@ -280,6 +285,8 @@ private bool ScrollVertical(bool down)
                     0 , 0 , firstBitmap.Width , firstBitmap.Height ,
                     GraphicsUnit.Pixel ) ;
             frames[ frameCount - 1 ] = (Image)backImg.Clone() ;
+            g.Dispose() ;
+            backImg.Dispose() ;
 
             return true ;
 

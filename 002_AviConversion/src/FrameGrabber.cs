@@ -36,11 +36,13 @@ namespace Avi.Conversion
                 BitmapData bitmapData = bm.LockBits(new Rectangle(0, 0, outputWidth, outputHeight), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
                 this.stride = (uint)bitmapData.Stride;
                 bm.UnlockBits(bitmapData);
+                bm.Dispose();
                 NativeMethods.AVIFileInit();
 
                 this.hr = NativeMethods.AVIFileOpenW(ref this.m_CreateFile, filePath, 4097, 0);
                 if (this.hr != 0)
                 {
+                    this.lastError = "AVIFileOpenW失败";
                     Console.WriteLine(this.lastError);
                     this.isValid = false;
                 }
@@ -56,6 +58,10 @@ namespace Avi.Conversion
                 {
                     this.setStreamInfo();
                     this.setStreamFormat();
+                    if (!this.isValid)
+                    {
+                        break;
+                    }
                 }
                 // libgdiplus loses the flip of a bitmap that was drawn on unless its drawing surface is dropped first
                 bmp.SelectActiveFrame(FrameDimension.Page, 0);
@@ -122,6 +128,10 @@ namespace Avi.Conversion
                     streamInfo.EncoderSetting17 = this.biWidth;
 
                     this.hr = NativeMethods.AVIFileCreateStream(this.m_CreateFile, out this.m_pavi, ref streamInfo);
+                    if (this.hr != 0)
+                    {
+                        this.isValid = false;
+                    }
                 }
                 catch (Exception cse)
                 {
@@ -146,6 +156,11 @@ namespace Avi.Conversion
                     avicompressoptions.SessionParam09 = new IntPtr(0);
 
                     this.hr = NativeMethods.AVIMakeCompressedStream(out this.m_pStream, this.m_pavi, ref avicompressoptions, 0);
+                    if (this.hr != 0)
+                    {
+                        this.isValid = false;
+                        break;
+                    }
                     BitmapInfoHeader bitmapinfoheader = default(BitmapInfoHeader);
                     bitmapinfoheader.biSize = 40;
                     bitmapinfoheader.biWidth = (int)this.biWidth;
@@ -155,6 +170,10 @@ namespace Avi.Conversion
                     bitmapinfoheader.biSizeImage = this.stride * this.biHeight;
 
                     this.hr = NativeMethods.AVIStreamSetFormat(this.m_pStream, 0, ref bitmapinfoheader, 40);
+                    if (this.hr != 0)
+                    {
+                        this.isValid = false;
+                    }
                 }
                 catch (Exception)
                 {

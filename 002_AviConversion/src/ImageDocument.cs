@@ -16,7 +16,9 @@ namespace Avi.Conversion
 		{
 			NativeMethods.AVIFileInit();
 
-			NativeMethods.AVIFileOpenW( ref aviFile, path, mode ? 2 : 4097, 0);
+			int res = NativeMethods.AVIFileOpenW( ref aviFile, path, mode ? 2 : 4097, 0);
+			if(res != 0)
+				throw new Exception("ファイルを開けませんでした．" + res.ToString());
 		}
 
 		/// <summary>
@@ -96,11 +98,16 @@ namespace Avi.Conversion
 		public void WriteFrame(string file, int rate)
 		{
 			ImageDocument source = new ImageDocument(file, true);
-			CaptureStream s = source.AddPixelBuffer();
+			try
+			{
+				CaptureStream s = source.AddPixelBuffer();
 
-			WriteFrame( s, rate);
-
-			source.Close();
+				WriteFrame( s, rate);
+			}
+			finally
+			{
+				source.Close();
+			}
 		}
 		private IntPtr PadBuffer(int length, IntPtr buffer, int format, ref EncoderConfig info)
 		{
@@ -260,11 +267,10 @@ namespace Avi.Conversion
 			la.SessionParam07	= IntPtr.Zero;
 			la.SessionParam09	= IntPtr.Zero;
 
-			NativeMethods.AVISaveOptions( IntPtr.Zero, (uint)3, 1, ref pa, ref la);
+			if( NativeMethods.AVISaveOptions( IntPtr.Zero, (uint)3, 1, ref pa, ref la) == 1)
+				NativeMethods.AVISaveV(path, 0, 0, 1, ref pa, ref la);
 
 			NativeMethods.AVISaveOptionsFree( 1, ref la);
-
-			NativeMethods.AVISaveV(path, 0, 0, 1, ref pa, ref la);
 
 		}
 

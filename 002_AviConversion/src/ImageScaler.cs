@@ -39,10 +39,12 @@ namespace Avi.Conversion
                 }
                 if (scaleMode == 2)
                 {
+                    bitmap.Dispose();
                     bitmap = ScaleToFit(bp, 0, imgWidth, imgHeight);
                 }
                 if (scaleMode == 1)
                 {
+                    bitmap.Dispose();
                     bool bestFit = true;
                     if (bestFit)
                     {

@@ -13,6 +13,7 @@ namespace ImageEffects
 			Graphics graphics = Graphics.FromImage(canvas);
 			Bitmap bitmap2 = new Bitmap(canvas.Width, canvas.Height, graphics);
 			graphics.Dispose();
+			canvas.Dispose();
 			Graphics graphics2 = Graphics.FromImage(bitmap2);
 			if (!transparent)
 			{
@@ -41,6 +42,7 @@ namespace ImageEffects
 			};
 			graphics2.DrawImage(bitmap, destPoints, new RectangleF(0f, height * 3f / 4f, width, height * 1f / 4f), GraphicsUnit.Pixel);
 			graphics2.Dispose();
+			bitmap.Dispose();
 			return bitmap2;
 		}
 
@@ -61,6 +63,9 @@ namespace ImageEffects
 			graphics2.DrawImage(bitmap, new RectangleF(0f, 0f, width, height), new RectangleF(0f, 0f, width, height), GraphicsUnit.Pixel);
 			graphics3.Clear(borderColor);
 			graphics3.DrawImage(bitmap2, new RectangleF((float)borderWidth, (float)borderWidth, (float)(bitmap2.Width - 2 * borderWidth), (float)(bitmap2.Height - 2 * borderWidth)));
+			graphics2.Dispose();
+			graphics3.Dispose();
+			bitmap.Dispose();
 			bitmap2.Dispose();
 			return bitmap3;
 		}

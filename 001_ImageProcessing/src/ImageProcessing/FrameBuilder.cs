@@ -356,6 +356,7 @@ namespace ImageProcessing
 						{
 							if (allowSource == true)
 							{
+								frame.Dispose();
 								frame = new Bitmap(cartoonManager.GetFrame(frameIndex - 1));
 								if (!(frame.Width == intWidth && frame.Height == intHeight))
 								{
@@ -386,6 +387,7 @@ namespace ImageProcessing
 				}
 				catch (ArgumentException ex)
 				{
+					success = false;
 					Console.WriteLine("(ENGINE - BMP init failed)" + ex.ToString());
 				}
 				catch (System.AccessViolationException)
@@ -468,6 +470,7 @@ namespace ImageProcessing
 				}
 				catch (Exception)
 				{
+					avi.Release();
 					success = false;
 				}
 

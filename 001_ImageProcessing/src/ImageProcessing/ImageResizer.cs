@@ -34,10 +34,12 @@ namespace ImageProcessing
 				}
 				if (this.resizeMode == 2)
 				{
+					bitmap.Dispose();
 					bitmap = ImageResizer.FitImage(source, 0, width, height);
 				}
 				if (this.resizeMode == 1)
 				{
+					bitmap.Dispose();
 					bool letterbox = true;
 					if (letterbox)
 					{
@@ -145,7 +147,9 @@ namespace ImageProcessing
 			Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb);
 			try
 			{
-				bitmap.SetResolution(source.HorizontalResolution, source.VerticalResolution);
+				// libgdiplus gives a new bitmap no resolution (0), which SetResolution refuses
+				if (source.HorizontalResolution > 0)
+					bitmap.SetResolution(source.HorizontalResolution, source.VerticalResolution);
 				Graphics graphics = Graphics.FromImage(bitmap);
 				graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
 				ImageResizer.fitSource = source;

@@ -65,6 +65,7 @@ namespace ImageProcessing
 				}
 				target.UnlockBits(bitmapData);
 				bitmap.UnlockBits(bitmapData2);
+				bitmap.Dispose();
 			}
 			catch (Exception ex)
 			{

@@ -133,7 +133,7 @@ namespace ImageProcessing
                 bitmap.UnlockBits(bitmapDatum2);
                 this.frames[frameIndex] = (Image)bitmap.Clone();
                 bitmapDatum2 = bitmap.LockBits(new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-                width = width - num;
+                width = Math.Max(width - num, 0);
                 if (frameIndex == this.frameCount - 2)
                 {
                     width = 0;
@@ -143,6 +143,7 @@ namespace ImageProcessing
             this.secondImage.UnlockBits(bitmapDatum1);
             bitmap.UnlockBits(bitmapDatum2);
             this.firstImage.UnlockBits(bitmapDatum);
+            bitmap.Dispose();
             return true;
         }
 
@@ -169,6 +170,8 @@ namespace ImageProcessing
             }
             graphic.DrawImage(this.secondImage, new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), 0, 0, this.firstImage.Width, this.firstImage.Height, GraphicsUnit.Pixel);
             this.frames[this.frameCount - 1] = (Image)bitmap.Clone();
+            graphic.Dispose();
+            bitmap.Dispose();
             return true;
         }
 
@@ -194,6 +197,8 @@ namespace ImageProcessing
             }
             graphic.DrawImage(this.secondImage, new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), 0, 0, this.firstImage.Width, this.firstImage.Height, GraphicsUnit.Pixel);
             this.frames[this.frameCount - 1] = (Image)bitmap.Clone();
+            graphic.Dispose();
+            bitmap.Dispose();
             return true;
         }
 
@@ -238,6 +243,8 @@ namespace ImageProcessing
             }
             graphic.DrawImage(this.secondImage, new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), 0, 0, this.firstImage.Width, this.firstImage.Height, GraphicsUnit.Pixel);
             this.frames[this.frameCount - 1] = (Image)bitmap.Clone();
+            graphic.Dispose();
+            bitmap.Dispose();
             return true;
         }
 

@@ -50,6 +50,7 @@ namespace ImageProcessing
                 BitmapData bitmapDatum = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
                 this.stride = (uint)bitmapDatum.Stride;
                 bitmap.UnlockBits(bitmapDatum);
+                bitmap.Dispose();
                 NativeMethods.AVIFileInit();
                 this.result = NativeMethods.AVIFileOpenW(ref this.aviFile, fileName, 4097, 0);
                 if (this.result != 0)
@@ -68,7 +69,13 @@ namespace ImageProcessing
                 {
                     this.CreateStream();
                     this.CreateCompressedStream();
+                    if (!this.IsReady)
+                    {
+                        return;
+                    }
                 }
+                // libgdiplus loses the flip of a bitmap that was drawn on unless its drawing surface is dropped first
+                bitmap.SelectActiveFrame(FrameDimension.Page, 0);
                 bitmap.RotateFlip(RotateFlipType.Rotate180FlipX);
 				BitmapData bitmapDatum = bitmap.LockBits(new Rectangle(0, 0, (int)this.width, (int)this.height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 				try
@@ -137,6 +144,10 @@ namespace ImageProcessing
             try
             {
 				this.result = NativeMethods.AVIFileCreateStream(this.aviFile, out this.stream, ref encoderConfig);
+                if (this.result != 0)
+                {
+                    this.IsReady = false;
+                }
             }
             catch (Exception exception)
             {
@@ -160,6 +171,11 @@ namespace ImageProcessing
                     sessionParams.SessionParam07 = new IntPtr(0);
                     sessionParams.SessionParam09 = new IntPtr(0);
 					this.result = NativeMethods.AVIMakeCompressedStream(out this.compressedStream, this.stream, ref sessionParams, 0);
+                    if (this.result != 0)
+                    {
+                        this.IsReady = false;
+                        return;
+                    }
 
 					bitmapInfoHeader = new BitmapInfoHeader();
 					bitmapInfoHeader.biSize = 40u;
@@ -169,6 +185,10 @@ namespace ImageProcessing
 					bitmapInfoHeader.biBitCount = (short)24;
 					bitmapInfoHeader.biSizeImage = this.stride * this.height;
 					this.result = NativeMethods.AVIStreamSetFormat(this.compressedStream, 0, ref bitmapInfoHeader, 40);
+                    if (this.result != 0)
+                    {
+                        this.IsReady = false;
+                    }
                 }
                 catch (Exception)
                 {
