@@ -93,7 +93,7 @@ namespace AviConversion.Tests
             created.AddBitmap(red);
             created.AddBitmap(red);
             SessionParams options = new SessionParams();
-            options.SessionParam02 = FrameTiming.GetCodec("ABCD");
+            options.fccHandler = FrameTiming.GetCodec("ABCD");
             Assert.ThrowsAny<Exception>(() => document.CreateFrame(options, 12, red));
             document.Close();
 

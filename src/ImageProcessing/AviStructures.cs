@@ -7,106 +7,106 @@ namespace ImageProcessing
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct EncoderConfig
 	{
-		public uint EncoderSetting01;
-		public uint EncoderSetting02;
-		public uint EncoderSetting03;
-		public uint EncoderSetting04;
-		public ushort EncoderSetting05;
-		public ushort EncoderSetting06;
-		public uint EncoderSetting07;
-		public uint EncoderSetting08;
-		public uint EncoderSetting09;
-		public uint EncoderSetting10;
-		public uint EncoderSetting11;
-		public uint EncoderSetting12;
-		public uint EncoderSetting13;
-		public uint EncoderSetting14;
-		public uint EncoderSetting15;
-		public uint EncoderSetting16;
-		public uint EncoderSetting17;
-		public uint EncoderSetting18;
-		public uint EncoderSetting19;
-		public uint EncoderSetting20;
-		public ushort EncoderSetting21;
-		public ushort EncoderSetting22;
-		public ushort EncoderSetting23;
-		public ushort EncoderSetting24;
-		public ushort EncoderSetting25;
-		public ushort EncoderSetting26;
-		public ushort EncoderSetting27;
-		public ushort EncoderSetting28;
-		public ushort EncoderSetting29;
-		public ushort EncoderSetting30;
-		public ushort EncoderSetting31;
-		public ushort EncoderSetting32;
-		public ushort EncoderSetting33;
-		public ushort EncoderSetting34;
-		public ushort EncoderSetting35;
-		public ushort EncoderSetting36;
-		public ushort EncoderSetting37;
-		public ushort EncoderSetting38;
-		public ushort EncoderSetting39;
-		public ushort EncoderSetting40;
-		public ushort EncoderSetting41;
-		public ushort EncoderSetting42;
-		public ushort EncoderSetting43;
-		public ushort EncoderSetting44;
-		public ushort EncoderSetting45;
-		public ushort EncoderSetting46;
-		public ushort EncoderSetting47;
-		public ushort EncoderSetting48;
-		public ushort EncoderSetting49;
-		public ushort EncoderSetting50;
-		public ushort EncoderSetting51;
-		public ushort EncoderSetting52;
-		public ushort EncoderSetting53;
-		public ushort EncoderSetting54;
-		public ushort EncoderSetting55;
-		public ushort EncoderSetting56;
-		public ushort EncoderSetting57;
-		public ushort EncoderSetting58;
-		public ushort EncoderSetting59;
-		public ushort EncoderSetting60;
-		public ushort EncoderSetting61;
-		public ushort EncoderSetting62;
-		public ushort EncoderSetting63;
-		public ushort EncoderSetting64;
-		public ushort EncoderSetting65;
-		public ushort EncoderSetting66;
-		public ushort EncoderSetting67;
-		public ushort EncoderSetting68;
-		public ushort EncoderSetting69;
-		public ushort EncoderSetting70;
-		public ushort EncoderSetting71;
-		public ushort EncoderSetting72;
-		public ushort EncoderSetting73;
-		public ushort EncoderSetting74;
-		public ushort EncoderSetting75;
-		public ushort EncoderSetting76;
-		public ushort EncoderSetting77;
-		public ushort EncoderSetting78;
-		public ushort EncoderSetting79;
-		public ushort EncoderSetting80;
-		public ushort EncoderSetting81;
-		public ushort EncoderSetting82;
-		public ushort EncoderSetting83;
-		public ushort EncoderSetting84;
+		public uint fccType;
+		public uint fccHandler;
+		public uint dwFlags;
+		public uint dwCaps;
+		public ushort wPriority;
+		public ushort wLanguage;
+		public uint dwScale;
+		public uint dwRate;
+		public uint dwStart;
+		public uint dwLength;
+		public uint dwInitialFrames;
+		public uint dwSuggestedBufferSize;
+		public uint dwQuality;
+		public uint dwSampleSize;
+		public uint rcFrameLeft;
+		public uint rcFrameTop;
+		public uint rcFrameRight;
+		public uint rcFrameBottom;
+		public uint dwEditCount;
+		public uint dwFormatChangeCount;
+		public ushort szName00;
+		public ushort szName01;
+		public ushort szName02;
+		public ushort szName03;
+		public ushort szName04;
+		public ushort szName05;
+		public ushort szName06;
+		public ushort szName07;
+		public ushort szName08;
+		public ushort szName09;
+		public ushort szName10;
+		public ushort szName11;
+		public ushort szName12;
+		public ushort szName13;
+		public ushort szName14;
+		public ushort szName15;
+		public ushort szName16;
+		public ushort szName17;
+		public ushort szName18;
+		public ushort szName19;
+		public ushort szName20;
+		public ushort szName21;
+		public ushort szName22;
+		public ushort szName23;
+		public ushort szName24;
+		public ushort szName25;
+		public ushort szName26;
+		public ushort szName27;
+		public ushort szName28;
+		public ushort szName29;
+		public ushort szName30;
+		public ushort szName31;
+		public ushort szName32;
+		public ushort szName33;
+		public ushort szName34;
+		public ushort szName35;
+		public ushort szName36;
+		public ushort szName37;
+		public ushort szName38;
+		public ushort szName39;
+		public ushort szName40;
+		public ushort szName41;
+		public ushort szName42;
+		public ushort szName43;
+		public ushort szName44;
+		public ushort szName45;
+		public ushort szName46;
+		public ushort szName47;
+		public ushort szName48;
+		public ushort szName49;
+		public ushort szName50;
+		public ushort szName51;
+		public ushort szName52;
+		public ushort szName53;
+		public ushort szName54;
+		public ushort szName55;
+		public ushort szName56;
+		public ushort szName57;
+		public ushort szName58;
+		public ushort szName59;
+		public ushort szName60;
+		public ushort szName61;
+		public ushort szName62;
+		public ushort szName63;
 	}
 
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct SessionParams
 	{
-		public uint SessionParam01;
-		public uint SessionParam02;
-		public uint SessionParam03;
-		public uint SessionParam04;
-		public uint SessionParam05;
-		public uint SessionParam06;
-		public IntPtr SessionParam07;
-		public uint SessionParam08;
-		public IntPtr SessionParam09;
-		public uint SessionParam10;
-		public uint SessionParam11;
+		public uint fccType;
+		public uint fccHandler;
+		public uint dwKeyFrameEvery;
+		public uint dwQuality;
+		public uint dwBytesPerSecond;
+		public uint dwFlags;
+		public IntPtr lpFormat;
+		public uint cbFormat;
+		public IntPtr lpParms;
+		public uint cbParms;
+		public uint dwInterleaveEvery;
 	}
 
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
@@ -127,9 +127,9 @@ namespace ImageProcessing
 
 	internal enum OpenMode
 	{
-		Normal,
-		Alternate,
-		Extended = 4096,
-		ExtendedAlternate = 4097 
+		Read,
+		Write,
+		Create = 4096,
+		CreateWrite = 4097 
 	}
 }

@@ -52,7 +52,7 @@ namespace ImageProcessing
                 bitmap.UnlockBits(bitmapDatum);
                 bitmap.Dispose();
                 NativeMethods.AVIFileInit();
-                this.result = NativeMethods.AVIFileOpenW(ref this.aviFile, fileName, 4097, 0);
+                this.result = NativeMethods.AVIFileOpenW(ref this.aviFile, fileName, (int)OpenMode.CreateWrite, 0);
                 if (this.result != 0)
                 {
                     Console.WriteLine(StringDecoder.DecodeString(""));
@@ -125,21 +125,21 @@ namespace ImageProcessing
 
             encoderConfig = new EncoderConfig();
 
-            encoderConfig.EncoderSetting01 = this.streamType;
+            encoderConfig.fccType = this.streamType;
 
-            encoderConfig.EncoderSetting02 = this.handler;
+            encoderConfig.fccHandler = this.handler;
 
-            encoderConfig.EncoderSetting07 = (uint)1;
+            encoderConfig.dwScale = (uint)1;
 
-            encoderConfig.EncoderSetting08 = this.frameRate;
+            encoderConfig.dwRate = this.frameRate;
 
-            encoderConfig.EncoderSetting12 = this.height * this.stride;
+            encoderConfig.dwSuggestedBufferSize = this.height * this.stride;
 
-            encoderConfig.EncoderSetting13 = uint.MaxValue;
+            encoderConfig.dwQuality = uint.MaxValue;
 
-            encoderConfig.EncoderSetting18 = this.height;
+            encoderConfig.rcFrameBottom = this.height;
 
-            encoderConfig.EncoderSetting17 = this.width;
+            encoderConfig.rcFrameRight = this.width;
 
             try
             {
@@ -166,10 +166,10 @@ namespace ImageProcessing
                 try
                 {
                     sessionParams = new SessionParams();
-					sessionParams.SessionParam01 = this.streamType;
-					sessionParams.SessionParam02 = this.handler;
-                    sessionParams.SessionParam07 = new IntPtr(0);
-                    sessionParams.SessionParam09 = new IntPtr(0);
+					sessionParams.fccType = this.streamType;
+					sessionParams.fccHandler = this.handler;
+                    sessionParams.lpFormat = new IntPtr(0);
+                    sessionParams.lpParms = new IntPtr(0);
 					this.result = NativeMethods.AVIMakeCompressedStream(out this.compressedStream, this.stream, ref sessionParams, 0);
                     if (this.result != 0)
                     {

@@ -64,7 +64,7 @@ namespace Avi.Conversion
         {
             header = ReadHeader();
             properties = ReadProperties();
-            length = (int)(NativeMethods.AVIStreamLength(bufferPointer.ToInt32()) * header.EncoderSetting14);
+            length = (int)(NativeMethods.AVIStreamLength(bufferPointer.ToInt32()) * header.dwSampleSize);
             IntPtr buffer = Marshal.AllocHGlobal(length);
             int result = NativeMethods.AVIStreamRead(bufferPointer, 0, length, buffer, length, 0, 0);
             if (result != 0)
@@ -78,17 +78,17 @@ namespace Avi.Conversion
         public override void ExportStream(string path)
         {
             SessionParams options = new SessionParams();
-            options.SessionParam01 = FrameTiming.GetCodec(StringDecoder.DecodeString("eŶɦͲ"));
-            options.SessionParam02 = FrameTiming.GetCodec(StringDecoder.DecodeString("Głɗͅ"));
-            options.SessionParam03 = 0u;
-            options.SessionParam04 = 0u;
-            options.SessionParam06 = 0u;
-            options.SessionParam05 = 0u;
-            options.SessionParam07 = new IntPtr(0);
-            options.SessionParam08 = 0u;
-            options.SessionParam09 = new IntPtr(0);
-            options.SessionParam10 = 0u;
-            options.SessionParam11 = 0u;
+            options.fccType = FrameTiming.GetCodec(StringDecoder.DecodeString("eŶɦͲ"));
+            options.fccHandler = FrameTiming.GetCodec(StringDecoder.DecodeString("Głɗͅ"));
+            options.dwKeyFrameEvery = 0u;
+            options.dwQuality = 0u;
+            options.dwFlags = 0u;
+            options.dwBytesPerSecond = 0u;
+            options.lpFormat = new IntPtr(0);
+            options.cbFormat = 0u;
+            options.lpParms = new IntPtr(0);
+            options.cbParms = 0u;
+            options.dwInterleaveEvery = 0u;
             NativeMethods.AVISaveV(path, 0, 0, 1, ref bufferPointer, ref options);
         }
     }

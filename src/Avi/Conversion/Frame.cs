@@ -36,7 +36,7 @@ namespace Avi.Conversion
             bufferPointer = stream;
             EncoderConfig info = new EncoderConfig();
             NativeMethods.AVIStreamInfo(stream, ref info, Marshal.SizeOf(info));
-            rate = (double)info.EncoderSetting08 / info.EncoderSetting07;
+            rate = (double)info.dwRate / info.dwScale;
             BitmapInfoHeader header = new BitmapInfoHeader();
             int size = Marshal.SizeOf(header);
             NativeMethods.AVIStreamReadFormat(stream, 0, ref header, ref size);
@@ -62,7 +62,7 @@ namespace Avi.Conversion
             if (mode)
             {
                 SessionParams options = new SessionParams();
-                options.SessionParam01 = (uint)NativeMethods.StreamTypeVideo;
+                options.fccType = (uint)NativeMethods.StreamTypeVideo;
                 NativeMethods.AVISaveOptions(IntPtr.Zero, (uint)3, 1, ref bufferPointer, ref options);
                 Compress(options);
                 NativeMethods.AVISaveOptionsFree(1, ref options);
@@ -93,14 +93,14 @@ namespace Avi.Conversion
         private void CreateStream()
         {
             EncoderConfig info = new EncoderConfig();
-            info.EncoderSetting01 = (uint)NativeMethods.StreamTypeVideo;
-            info.EncoderSetting02 = FrameTiming.DefaultCodec;
-            info.EncoderSetting07 = 1000;
-            info.EncoderSetting08 = (uint)(rate * 1000);
-            info.EncoderSetting12 = (uint)(stride * frameHeight);
-            info.EncoderSetting13 = uint.MaxValue;
-            info.EncoderSetting17 = (uint)frameWidth;
-            info.EncoderSetting18 = (uint)frameHeight;
+            info.fccType = (uint)NativeMethods.StreamTypeVideo;
+            info.fccHandler = FrameTiming.DefaultCodec;
+            info.dwScale = 1000;
+            info.dwRate = (uint)(rate * 1000);
+            info.dwSuggestedBufferSize = (uint)(stride * frameHeight);
+            info.dwQuality = uint.MaxValue;
+            info.rcFrameRight = (uint)frameWidth;
+            info.rcFrameBottom = (uint)frameHeight;
             int result = NativeMethods.AVIFileCreateStream(width, out bufferPointer, ref info);
             if (result != 0)
                 throw new Exception("ストリームを生成できませんでした．" + result.ToString());
@@ -190,8 +190,8 @@ namespace Avi.Conversion
         public override void ExportStream(string path)
         {
             SessionParams options = new SessionParams();
-            options.SessionParam01 = (uint)NativeMethods.StreamTypeVideo;
-            options.SessionParam02 = FrameTiming.DefaultCodec;
+            options.fccType = (uint)NativeMethods.StreamTypeVideo;
+            options.fccHandler = FrameTiming.DefaultCodec;
             NativeMethods.AVISaveV(path, 0, 0, 1, ref bufferPointer, ref options);
         }
     }

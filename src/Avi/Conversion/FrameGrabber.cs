@@ -39,7 +39,7 @@ namespace Avi.Conversion
                 bm.Dispose();
                 NativeMethods.AVIFileInit();
 
-                this.hr = NativeMethods.AVIFileOpenW(ref this.m_CreateFile, filePath, 4097, 0);
+                this.hr = NativeMethods.AVIFileOpenW(ref this.m_CreateFile, filePath, (int)OpenMode.CreateWrite, 0);
                 if (this.hr != 0)
                 {
                     this.lastError = "AVIFileOpenW失败";
@@ -118,14 +118,14 @@ namespace Avi.Conversion
                 try
                 {
                     EncoderConfig streamInfo = default(EncoderConfig);
-                    streamInfo.EncoderSetting01 = this.fccType;
-                    streamInfo.EncoderSetting02 = this.codec;
-                    streamInfo.EncoderSetting07 = 1;
-                    streamInfo.EncoderSetting08 = this.frameRate;
-                    streamInfo.EncoderSetting12 = this.biHeight * this.stride;
-                    streamInfo.EncoderSetting13 = 0xFFFFFFFF;
-                    streamInfo.EncoderSetting18 = this.biHeight;
-                    streamInfo.EncoderSetting17 = this.biWidth;
+                    streamInfo.fccType = this.fccType;
+                    streamInfo.fccHandler = this.codec;
+                    streamInfo.dwScale = 1;
+                    streamInfo.dwRate = this.frameRate;
+                    streamInfo.dwSuggestedBufferSize = this.biHeight * this.stride;
+                    streamInfo.dwQuality = uint.MaxValue;
+                    streamInfo.rcFrameBottom = this.biHeight;
+                    streamInfo.rcFrameRight = this.biWidth;
 
                     this.hr = NativeMethods.AVIFileCreateStream(this.m_CreateFile, out this.m_pavi, ref streamInfo);
                     if (this.hr != 0)
@@ -150,10 +150,10 @@ namespace Avi.Conversion
                 try
                 {
                     SessionParams avicompressoptions = default(SessionParams);
-                    avicompressoptions.SessionParam01 = this.fccType;
-                    avicompressoptions.SessionParam02 = this.codec;
-                    avicompressoptions.SessionParam07 = new IntPtr(0);
-                    avicompressoptions.SessionParam09 = new IntPtr(0);
+                    avicompressoptions.fccType = this.fccType;
+                    avicompressoptions.fccHandler = this.codec;
+                    avicompressoptions.lpFormat = new IntPtr(0);
+                    avicompressoptions.lpParms = new IntPtr(0);
 
                     this.hr = NativeMethods.AVIMakeCompressedStream(out this.m_pStream, this.m_pavi, ref avicompressoptions, 0);
                     if (this.hr != 0)

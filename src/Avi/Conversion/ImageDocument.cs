@@ -16,7 +16,7 @@ namespace Avi.Conversion
 		{
 			NativeMethods.AVIFileInit();
 
-			int res = NativeMethods.AVIFileOpenW( ref aviFile, path, mode ? 2 : 4097, 0);
+			int res = NativeMethods.AVIFileOpenW( ref aviFile, path, mode ? 2 : (int)OpenMode.CreateWrite, 0);
 			if(res != 0)
 				throw new Exception("ファイルを開けませんでした．" + res.ToString());
 		}
@@ -111,7 +111,7 @@ namespace Avi.Conversion
 		}
 		private IntPtr PadBuffer(int length, IntPtr buffer, int format, ref EncoderConfig info)
 		{
-			int datasize = (int)(length * info.EncoderSetting14);
+			int datasize = (int)(length * info.dwSampleSize);
 			byte[] data = new byte[datasize];
 			int size = datasize + format;
 			IntPtr tmp = Marshal.AllocHGlobal( size);
@@ -122,7 +122,7 @@ namespace Avi.Conversion
 			IntPtr p4 = new IntPtr( tmp.ToInt64() + datasize);
 			Marshal.Copy( tmp2, 0, p4, format);
 
-			info.EncoderSetting10 = (uint)size;
+			info.dwLength = (uint)size;
 
 			return tmp;
 		}
@@ -143,7 +143,7 @@ namespace Avi.Conversion
 				int num = (int)(stream.BufferLength * (rate / rr));
 
 				data = PadBuffer( num - 1, data, left, ref buffer);
-				left = (int)buffer.EncoderSetting10;
+				left = (int)buffer.dwLength;
 				Marshal.FreeHGlobal( pt);
 			}
 
@@ -227,8 +227,8 @@ namespace Avi.Conversion
                 Marshal.Copy(pt2, data, 0, data.Length);
                 Marshal.FreeHGlobal(pt);
 
-				info.EncoderSetting10	= (uint)data.Length;
-				info.EncoderSetting09	= 0;
+				info.dwLength	= (uint)data.Length;
+				info.dwStart	= 0;
 
 				IntPtr pt1 = Marshal.AllocHGlobal(data.Length);
 				Marshal.Copy( data, 0, pt1, data.Length);
@@ -263,9 +263,9 @@ namespace Avi.Conversion
 			IntPtr pa = stream.Buffer;
 
 			SessionParams la = new SessionParams();
-			la.SessionParam01	= (uint)NativeMethods.StreamTypeVideo;
-			la.SessionParam07	= IntPtr.Zero;
-			la.SessionParam09	= IntPtr.Zero;
+			la.fccType	= (uint)NativeMethods.StreamTypeVideo;
+			la.lpFormat	= IntPtr.Zero;
+			la.lpParms	= IntPtr.Zero;
 
 			if( NativeMethods.AVISaveOptions( IntPtr.Zero, (uint)3, 1, ref pa, ref la) == 1)
 				NativeMethods.AVISaveV(path, 0, 0, 1, ref pa, ref la);
