@@ -12,7 +12,7 @@ namespace AviConversion.Tests
         {
             Assert.Equal(0, Start("-codecs"));
 
-            Assert.Equal(StringDecoder.DecodeString("JŬɬͤ") + "\r\n", File.ReadAllText(Resources.dr));
+            Assert.Equal(StringDecoder.DecodeString("JŬɬͤ") + "\r\n", File.ReadAllText(Resources.CodecReportFile));
             Assert.Empty(Directory.GetFiles(".", Resources._Temp_avi + "*"));
         }
 
@@ -20,10 +20,10 @@ namespace AviConversion.Tests
         public void CheckAcceptsDibAndRefusesACodecThatIsNotInstalled()
         {
             Assert.Equal(0, Start("-check", "DIB"));
-            Assert.Equal("True", File.ReadAllText(Resources.dt));
+            Assert.Equal("True", File.ReadAllText(Resources.CodecCheckFile));
 
             Assert.Equal(1, Start("-check", "ABCD"));
-            Assert.Equal("False", File.ReadAllText(Resources.dt));
+            Assert.Equal("False", File.ReadAllText(Resources.CodecCheckFile));
             Assert.Empty(Directory.GetFiles(".", Resources._Temp_avi + "*"));
         }
     }

@@ -59,7 +59,7 @@ namespace ImageProcessing
 			}
 			catch (Exception)
 			{
-				Console.WriteLine(AVIgenerate.Properties.Resources.x + strInputDirectory + StringDecoder.DecodeString("\u000B"));
+				Console.WriteLine(AVIgenerate.Properties.Resources.ListNotRead + strInputDirectory + StringDecoder.DecodeString("\u000B"));
 				success = false;
 			}
 
@@ -74,7 +74,7 @@ namespace ImageProcessing
 			}
 			else
 			{
-				Console.Write(AVIgenerate.Properties.Resources.bn);
+				Console.Write(AVIgenerate.Properties.Resources.ListEmptyOrUnreadable);
 			}
 			return success;
 		}
@@ -152,7 +152,7 @@ namespace ImageProcessing
 				avi.IsReady = true;
 				try
 				{
-					Image PNGClone = AVIgenerate.Properties.Resources.jq;
+					Image PNGClone = AVIgenerate.Properties.Resources.ClosingImage;
 					Image secondPNGClone = null;
 					Image thirdPNGClone = null;
 					Bitmap frame = new Bitmap(PNGClone);
@@ -181,35 +181,35 @@ namespace ImageProcessing
 						{
 							elementType = FrameEffect.Negative;
 						}
-						else if (key == AVIgenerate.Properties.Resources._LinePoint_emp_)
+						else if (key == AVIgenerate.Properties.Resources.VerticalUpKeyword)
 						{
 							elementType = FrameEffect.Mirror;
 						}
-						else if (key == AVIgenerate.Properties.Resources._CaptionY3_ht_emp_)
+						else if (key == AVIgenerate.Properties.Resources.VerticalDownKeyword)
 						{
 							elementType = FrameEffect.Direct;
 						}
-						else if (key == AVIgenerate.Properties.Resources._If_emp_)
+						else if (key == AVIgenerate.Properties.Resources.HorizontalLeftKeyword)
 						{
 							elementType = FrameEffect.Rotate;
 						}
-						else if (key == AVIgenerate.Properties.Resources._CaptionY2_emp_)
+						else if (key == AVIgenerate.Properties.Resources.HorizontalRightKeyword)
 						{
 							elementType = FrameEffect.Invert;
 						}
-						else if (key == AVIgenerate.Properties.Resources._Pixelate_emp_)
+						else if (key == AVIgenerate.Properties.Resources.SlideDownKeyword)
 						{
 							elementType = FrameEffect.Sharpen;
 						}
-						else if (key == AVIgenerate.Properties.Resources._SpriteWrite_emp_)
+						else if (key == AVIgenerate.Properties.Resources.SlideUpKeyword)
 						{
 							elementType = FrameEffect.Blur;
 						}
-						else if (key == AVIgenerate.Properties.Resources._SpriteState_emp_)
+						else if (key == AVIgenerate.Properties.Resources.SlideRightKeyword)
 						{
 							elementType = FrameEffect.Grayscale;
 						}
-						else if (key == AVIgenerate.Properties.Resources._EndSub_emp_)
+						else if (key == AVIgenerate.Properties.Resources.SlideLeftKeyword)
 						{
 							elementType = FrameEffect.Sepia;
 						}
@@ -227,7 +227,7 @@ namespace ImageProcessing
 							{
 								if (imgs[i - 1].ToString().Substring(0, 1) == StringDecoder.DecodeString("\u007F"))
 								{
-									secondPNGClone = AVIgenerate.Properties.Resources.jn;
+									secondPNGClone = AVIgenerate.Properties.Resources.TransitionEdgeImage;
 								}
 								else
 								{
@@ -236,14 +236,14 @@ namespace ImageProcessing
 							}
 							else
 							{
-								secondPNGClone = AVIgenerate.Properties.Resources.jn;
+								secondPNGClone = AVIgenerate.Properties.Resources.TransitionEdgeImage;
 							}
 
 							if (i + 1 < imgs.Count)
 							{
 								if (imgs[i + 1].ToString().Substring(0, 1) == StringDecoder.DecodeString("\u007F"))
 								{
-									thirdPNGClone = AVIgenerate.Properties.Resources.jn;
+									thirdPNGClone = AVIgenerate.Properties.Resources.TransitionEdgeImage;
 								}
 								else
 								{
@@ -252,7 +252,7 @@ namespace ImageProcessing
 							}
 							else
 							{
-								thirdPNGClone = AVIgenerate.Properties.Resources.jn;
+								thirdPNGClone = AVIgenerate.Properties.Resources.TransitionEdgeImage;
 							}
 						}
 
@@ -376,7 +376,7 @@ namespace ImageProcessing
 					if ((appendTrailer == true) & (separateFiles == false))
 					{
 						//append some seconds more of the closing screen
-						frame = new Bitmap((Image)AVIgenerate.Properties.Resources.jq);
+						frame = new Bitmap((Image)AVIgenerate.Properties.Resources.ClosingImage);
 						frame = PNGResize.Resize(frame, intWidth, intHeight);
 						for (int i = 1; i <= 60; i++)
 						{
@@ -406,7 +406,7 @@ namespace ImageProcessing
 					avi.Release();
 					if (separateFiles == true)
 					{
-						Console.WriteLine(AVIgenerate.Properties.Resources.aviFileNmC + strOutputDirectory + AVIgenerate.Properties.Resources.__1__0_0____Extension__avi__Down_);
+						Console.WriteLine(AVIgenerate.Properties.Resources.aviFileNmC + strOutputDirectory + AVIgenerate.Properties.Resources.SplitFilesNote);
 					}
 					else
 					{
@@ -439,10 +439,10 @@ namespace ImageProcessing
 
 				try
 				{
-					System.Drawing.Image PNGClone = AVIgenerate.Properties.Resources.jq;
+					System.Drawing.Image PNGClone = AVIgenerate.Properties.Resources.ClosingImage;
 					Bitmap Clone = new Bitmap(PNGClone);
 
-					PNGClone = AVIgenerate.Properties.Resources.jq;
+					PNGClone = AVIgenerate.Properties.Resources.ClosingImage;
 					Clone = new Bitmap(PNGClone);
 
 					ImageResizer resizer = new ImageResizer();
@@ -480,7 +480,7 @@ namespace ImageProcessing
 				}
 				catch (Exception ex)
 				{
-					Console.WriteLine(AVIgenerate.Properties.Resources.Test_emp_ + ex.ToString());
+					Console.WriteLine(AVIgenerate.Properties.Resources.TestFileNotDeleted + ex.ToString());
 				}
 
 			}

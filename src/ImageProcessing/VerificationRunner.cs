@@ -60,92 +60,92 @@ namespace ImageProcessing
 
 				if (this.ValidateName(StringDecoder.DecodeString("\\ŕɋͅ"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.dx;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine02;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("@Ŋɔ͙"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.dy;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine03;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("Iķɑ̳"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.dz;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine04;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("VŗȰ̰"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.ea;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine05;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("MőȰ̰"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.eb;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine06;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("Mŕȱ̱"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.ec;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine07;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("Mŕȱ̳"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.ed;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine08;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("Mŕȶ̱"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.ee;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine09;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("Mŕȷ̱"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.ef;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine10;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("MőɃ͖"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.eg;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine11;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("]ŀȳ̳"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.eh;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine12;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("MŚɗ͗"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.ei;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine13;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("]Ŗɔ̸"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.ej;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine14;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("]ŕȻ̳"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.ek;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine15;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("]Ŗɛ̳"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.el;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine16;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("IőɎ̈́"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.em;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine17;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("SŎɔ̰"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.en;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine18;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("SŎɔ̳"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.eo;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine19;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("SŎɔ̲"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.ep;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine20;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("IŐɔ͂"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.eq;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine21;
 				}
 				if (this.ValidateName(StringDecoder.DecodeString("Gŕɋͅ"), false) == true)
 				{
-					text = text + AVIgenerate.Properties.Resources.er;
+					text = text + AVIgenerate.Properties.Resources.CodecReportLine22;
 				}
 				Console.WriteLine(StringDecoder.DecodeString("\u000B") + text + StringDecoder.DecodeString("\u000B") + boolThrow);
 				if (boolThrow == false)
 				{
-					System.IO.File.WriteAllText(AVIgenerate.Properties.Resources.dr, text, System.Text.Encoding.Unicode);
+					System.IO.File.WriteAllText(AVIgenerate.Properties.Resources.CodecReportFile, text, System.Text.Encoding.Unicode);
 				}
 
 			}
@@ -165,7 +165,7 @@ namespace ImageProcessing
 				FrameBuilder avi = new FrameBuilder();
 
 				success = avi.ValidateFile(strDir);
-				System.IO.File.WriteAllText(AVIgenerate.Properties.Resources.dt, success.ToString());
+				System.IO.File.WriteAllText(AVIgenerate.Properties.Resources.CodecCheckFile, success.ToString());
 			}
 			catch (Exception ex)
 			{

@@ -159,7 +159,7 @@ namespace Avi.Conversion {
                 grabber.isValid = true;
                 try
                 {
-                    Image resourceImage = AVIgenerate.Properties.Resources.jq;
+                    Image resourceImage = AVIgenerate.Properties.Resources.ClosingImage;
                     Image image = null;
                     Image top = null;
                     Bitmap bitmapFinal;
@@ -216,13 +216,13 @@ namespace Avi.Conversion {
                         {
                             if (i - 1 < 0)
                             {
-                                image = AVIgenerate.Properties.Resources.jn;
+                                image = AVIgenerate.Properties.Resources.TransitionEdgeImage;
                             }
                             else
                             {
                                 if (entries[i - 1].ToString().Substring(0, 1) == "\u007F")
                                 {
-                                    image = AVIgenerate.Properties.Resources.jn;
+                                    image = AVIgenerate.Properties.Resources.TransitionEdgeImage;
                                 }
                                 else
                                 {
@@ -231,13 +231,13 @@ namespace Avi.Conversion {
                             }
                             if (i + 1 >= entries.Count)
                             {
-                                top = AVIgenerate.Properties.Resources.jn;
+                                top = AVIgenerate.Properties.Resources.TransitionEdgeImage;
                             }
                             else
                             {
                                 if (entries[i + 1].ToString().Substring(0, 1) == "\u007F")
                                 {
-                                    top = AVIgenerate.Properties.Resources.jn;
+                                    top = AVIgenerate.Properties.Resources.TransitionEdgeImage;
                                 }
                                 else
                                 {
@@ -354,7 +354,7 @@ namespace Avi.Conversion {
                     }
                     if (addTrailer && !splitFiles)
                     {
-                        bitmapFinal = new Bitmap(AVIgenerate.Properties.Resources.jq);
+                        bitmapFinal = new Bitmap(AVIgenerate.Properties.Resources.ClosingImage);
                         bitmapFinal = scaler.Resize(bitmapFinal, width, height);
                         for (int k = 1; k <= 60; k++)
                         {
@@ -427,9 +427,9 @@ namespace Avi.Conversion {
                 FrameGrabber grabber = new FrameGrabber("" + codec.ToString() + "*th.bmp", codec, 24u, width, height);
                 try
                 {
-                    Image resourceImage = AVIgenerate.Properties.Resources.jq;
+                    Image resourceImage = AVIgenerate.Properties.Resources.ClosingImage;
                     Bitmap bitmapFinal = new Bitmap(resourceImage);
-                    resourceImage = AVIgenerate.Properties.Resources.jq;
+                    resourceImage = AVIgenerate.Properties.Resources.ClosingImage;
                     bitmapFinal = new Bitmap(resourceImage);
                     ImageScaler scaler = new ImageScaler();
                     bitmapFinal = scaler.Resize(bitmapFinal, width, height);
