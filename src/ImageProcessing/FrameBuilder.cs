@@ -24,15 +24,15 @@ namespace ImageProcessing
 		public enum FrameEffect : int
 		{
 			Unknown = -1,
-			Direct = 0,
-			Mirror = 1,
-			Rotate = 2,
-			Invert = 3,
-			Blur = 4,
-			Sharpen = 5,
-			Grayscale = 6,
-			Sepia = 7,
-			Negative = 8,
+			VerticalDown = 0,
+			VerticalUp = 1,
+			HorizontalLeft = 2,
+			HorizontalRight = 3,
+			SlideUp = 4,
+			SlideDown = 5,
+			SlideRight = 6,
+			SlideLeft = 7,
+			Crossfade = 8,
 		}
 
 
@@ -179,39 +179,39 @@ namespace ImageProcessing
 						string key = imgs[i].ToString().ToUpper().Replace(StringDecoder.DecodeString("!"), "");
 						if (key == StringDecoder.DecodeString("{łɂ͆ф"))
 						{
-							elementType = FrameEffect.Negative;
+							elementType = FrameEffect.Crossfade;
 						}
 						else if (key == AVIgenerate.Properties.Resources.VerticalUpKeyword)
 						{
-							elementType = FrameEffect.Mirror;
+							elementType = FrameEffect.VerticalUp;
 						}
 						else if (key == AVIgenerate.Properties.Resources.VerticalDownKeyword)
 						{
-							elementType = FrameEffect.Direct;
+							elementType = FrameEffect.VerticalDown;
 						}
 						else if (key == AVIgenerate.Properties.Resources.HorizontalLeftKeyword)
 						{
-							elementType = FrameEffect.Rotate;
+							elementType = FrameEffect.HorizontalLeft;
 						}
 						else if (key == AVIgenerate.Properties.Resources.HorizontalRightKeyword)
 						{
-							elementType = FrameEffect.Invert;
+							elementType = FrameEffect.HorizontalRight;
 						}
 						else if (key == AVIgenerate.Properties.Resources.SlideDownKeyword)
 						{
-							elementType = FrameEffect.Sharpen;
+							elementType = FrameEffect.SlideDown;
 						}
 						else if (key == AVIgenerate.Properties.Resources.SlideUpKeyword)
 						{
-							elementType = FrameEffect.Blur;
+							elementType = FrameEffect.SlideUp;
 						}
 						else if (key == AVIgenerate.Properties.Resources.SlideRightKeyword)
 						{
-							elementType = FrameEffect.Grayscale;
+							elementType = FrameEffect.SlideRight;
 						}
 						else if (key == AVIgenerate.Properties.Resources.SlideLeftKeyword)
 						{
-							elementType = FrameEffect.Sepia;
+							elementType = FrameEffect.SlideLeft;
 						}
 						else
 						{
@@ -301,39 +301,39 @@ namespace ImageProcessing
 							cartoonManager.SecondImage = thirdPNGClone;
 							cartoonManager.FrameCount = int.Parse(imgDurations[i].ToString());
 
-							if (elementType == FrameEffect.Negative)
+							if (elementType == FrameEffect.Crossfade)
 							{
 								cartoonManager.BlendFrames();
 							}
-							if (elementType == FrameEffect.Mirror)
+							if (elementType == FrameEffect.VerticalUp)
 							{
 								cartoonManager.Render(TransitionKind.VerticalUp);
 							}
-							if (elementType == FrameEffect.Direct)
+							if (elementType == FrameEffect.VerticalDown)
 							{
 								cartoonManager.Render(TransitionKind.VerticalDown);
 							}
-							if (elementType == FrameEffect.Rotate)
+							if (elementType == FrameEffect.HorizontalLeft)
 							{
 								cartoonManager.Render(TransitionKind.HorizontalLeft);
 							}
-							if (elementType == FrameEffect.Invert)
+							if (elementType == FrameEffect.HorizontalRight)
 							{
 								cartoonManager.Render(TransitionKind.HorizontalRight);
 							}
-							if (elementType == FrameEffect.Sepia)
+							if (elementType == FrameEffect.SlideLeft)
 							{
 								cartoonManager.Render(TransitionKind.SlideLeft);
 							}
-							if (elementType == FrameEffect.Grayscale)
+							if (elementType == FrameEffect.SlideRight)
 							{
 								cartoonManager.Render(TransitionKind.SlideRight);
 							}
-							if (elementType == FrameEffect.Blur)
+							if (elementType == FrameEffect.SlideUp)
 							{
 								cartoonManager.Render(TransitionKind.SlideUp);
 							}
-							if (elementType == FrameEffect.Sharpen)
+							if (elementType == FrameEffect.SlideDown)
 							{
 								cartoonManager.Render(TransitionKind.SlideDown);
 							}

@@ -13,7 +13,7 @@ namespace Avi.Conversion {
 
         public enum TransformKind
         {
-            Unset = -1, Zero, One, Two, Three, Four, Five, Six, Seven, Eight
+            Unset = -1, VerticalDown, VerticalUp, HorizontalLeft, HorizontalRight, SlideUp, SlideDown, SlideRight, SlideLeft, Crossfade
         }
         private ArrayList entries = new ArrayList();
         private ArrayList counts = new ArrayList();
@@ -181,31 +181,31 @@ namespace Avi.Conversion {
                         switch (key)
                         {
                             case "BACK":
-                                kind = TransformKind.Eight;
+                                kind = TransformKind.Crossfade;
                                 break;
                             case "BNW":
-                                kind = TransformKind.One;
+                                kind = TransformKind.VerticalUp;
                                 break;
                             case "BNWC":
-                                kind = TransformKind.Zero;
+                                kind = TransformKind.VerticalDown;
                                 break;
                             case "CAYENNE_TIEUP":
-                                kind = TransformKind.Two;
+                                kind = TransformKind.HorizontalLeft;
                                 break;
                             case "CAYENNE_TIEDOWN":
-                                kind = TransformKind.Three;
+                                kind = TransformKind.HorizontalRight;
                                 break;
                             case "POLICE":
-                                kind = TransformKind.Five;
+                                kind = TransformKind.SlideDown;
                                 break;
                             case "RICECREAM":
-                                kind = TransformKind.Four;
+                                kind = TransformKind.SlideUp;
                                 break;
                             case "TIEDOWN":
-                                kind = TransformKind.Six;
+                                kind = TransformKind.SlideRight;
                                 break;
                             case "TIEUP":
-                                kind = TransformKind.Seven;
+                                kind = TransformKind.SlideLeft;
                                 break;
                             default:
                                 usePNG = false;
@@ -284,39 +284,39 @@ namespace Avi.Conversion {
                             transform.FirstImage = image;
                             transform.SecondImage = top;
                             transform.FrameCount = int.Parse(this.counts[i].ToString());
-                            if (kind == TransformKind.Eight)
+                            if (kind == TransformKind.Crossfade)
                             {
                                 transform.BuildCrossfadeFrames();
                             }
-                            if (kind == TransformKind.One)
+                            if (kind == TransformKind.VerticalUp)
                             {
                                 transform.RenderTransition(TransitionKind.VerticalUp);
                             }
-                            if (kind == TransformKind.Zero)
+                            if (kind == TransformKind.VerticalDown)
                             {
                                 transform.RenderTransition(TransitionKind.VerticalDown);
                             }
-                            if (kind == TransformKind.Two)
+                            if (kind == TransformKind.HorizontalLeft)
                             {
                                 transform.RenderTransition(TransitionKind.HorizontalLeft);
                             }
-                            if (kind == TransformKind.Three)
+                            if (kind == TransformKind.HorizontalRight)
                             {
                                 transform.RenderTransition(TransitionKind.HorizontalRight);
                             }
-                            if (kind == TransformKind.Seven)
+                            if (kind == TransformKind.SlideLeft)
                             {
                                 transform.RenderTransition(TransitionKind.SlideLeft);
                             }
-                            if (kind == TransformKind.Six)
+                            if (kind == TransformKind.SlideRight)
                             {
                                 transform.RenderTransition(TransitionKind.SlideRight);
                             }
-                            if (kind == TransformKind.Four)
+                            if (kind == TransformKind.SlideUp)
                             {
                                 transform.RenderTransition(TransitionKind.SlideUp);
                             }
-                            if (kind == TransformKind.Five)
+                            if (kind == TransformKind.SlideDown)
                             {
                                 transform.RenderTransition(TransitionKind.SlideDown);
                             }
