@@ -3,24 +3,24 @@ using System;
 public class StringDecoder
 {
 
-	public static string DecodeString (string strPtr)
+	public static string DecodeString (string text)
 	{
-		int num = strPtr.Length;
-		char[] chrArray = new char[num];
-		int num1 = 0;
+		int length = text.Length;
+		char[] chars = new char[length];
+		int index = 0;
 
-		while (num1 < num)
+		while (index < length)
 		{
 
-			char chr = strPtr[num1];
-			byte num2 = (byte)(chr ^ num - num1);
-			byte num3 = (byte)((chr >> 8) ^ num1);
-			chrArray[num1] = (char)((num3 << 8) | num2);
-			num1++;
+			char code = text[index];
+			byte low = (byte)(code ^ length - index);
+			byte high = (byte)((code >> 8) ^ index);
+			chars[index] = (char)((high << 8) | low);
+			index++;
 
 		}
 
-		return String.Intern(new string(chrArray));
+		return String.Intern(new string(chars));
 
 	}
 }

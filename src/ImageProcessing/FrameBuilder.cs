@@ -18,8 +18,8 @@ namespace ImageProcessing
 
 		private System.Collections.ArrayList imgs = new System.Collections.ArrayList();
 		private System.Collections.ArrayList imgDurations = new System.Collections.ArrayList();
-		private PixelProcessor crlManager = new PixelProcessor();
-		private TextUtil dirManager = new TextUtil();
+		private PixelProcessor pixelProcessor = new PixelProcessor();
+		private TextUtil textUtil = new TextUtil();
 
 		public enum FrameEffect : int
 		{
@@ -39,11 +39,11 @@ namespace ImageProcessing
 		/// <summary>
 		/// Reads the list of images and durations and writes them into a video.
 		/// </summary>
-		/// <param name="strInputDirectory">The list file holding the images and their durations.</param>
-		/// <param name="strOutputDirectory">The video file name.</param>
+		/// <param name="strListFile">The list file holding the images and their durations.</param>
+		/// <param name="strVideoFile">The video file name.</param>
 		/// <param name="intWidth">Width of the video frames.</param>
 		/// <param name="intHeight">Height of the video frames.</param>
-		internal bool BuildFrames(string strInputDirectory, string strOutputDirectory, int intWidth,
+		internal bool BuildFrames(string strListFile, string strVideoFile, int intWidth,
 			int intHeight, string strCodec, bool invertColors, bool useAlternateResize, bool addBorder,
 			bool addReflection, bool appendTrailer, bool separateFiles, string initialAVI)
 		{
@@ -51,15 +51,15 @@ namespace ImageProcessing
 
 			this.imgs.Clear();
 			this.imgDurations.Clear();
-			PairListReader fd = new PairListReader();
+			PairListReader reader = new PairListReader();
 			try
 			{
-				this.imgs = fd.ReadPairs(strInputDirectory);
-				this.imgDurations = fd.GetSecondColumn(strInputDirectory);
+				this.imgs = reader.ReadPairs(strListFile);
+				this.imgDurations = reader.GetSecondColumn(strListFile);
 			}
 			catch (Exception)
 			{
-				Console.WriteLine(AVIgenerate.Properties.Resources.ListNotRead + strInputDirectory + StringDecoder.DecodeString("\u000B"));
+				Console.WriteLine(AVIgenerate.Properties.Resources.ListNotRead + strListFile + StringDecoder.DecodeString("\u000B"));
 				success = false;
 			}
 
@@ -70,7 +70,7 @@ namespace ImageProcessing
 
 			if (success == true)
 			{
-				success = this.CreateVideo(strInputDirectory, strOutputDirectory, intWidth, intHeight, strCodec, invertColors, useAlternateResize, addBorder, addReflection, appendTrailer, separateFiles, initialAVI);
+				success = this.CreateVideo(strListFile, strVideoFile, intWidth, intHeight, strCodec, invertColors, useAlternateResize, addBorder, addReflection, appendTrailer, separateFiles, initialAVI);
 			}
 			else
 			{
@@ -80,30 +80,30 @@ namespace ImageProcessing
 		}
 
 
-		internal bool ValidateFile(string strGlobalReplacement)
+		internal bool ValidateFile(string strCodec)
 		{
 			bool success = true;
-			uint uintDivXCode = FrameTiming.DefaultCodec;
+			uint uintHandler = FrameTiming.DefaultCodec;
 
-			if (strGlobalReplacement != StringDecoder.DecodeString("JŌɌ̈́"))
+			if (strCodec != StringDecoder.DecodeString("JŌɌ̈́"))
 			{
-				uintDivXCode = FrameTiming.GetCodec(strGlobalReplacement);
+				uintHandler = FrameTiming.GetCodec(strCodec);
 			}
 
-			if (this.TestCodec(uintDivXCode) == true)
+			if (this.TestCodec(uintHandler) == true)
 			{
-				Console.WriteLine(AVIgenerate.Properties.Resources.adFourCCAccepted + strGlobalReplacement + StringDecoder.DecodeString("("));
+				Console.WriteLine(AVIgenerate.Properties.Resources.adFourCCAccepted + strCodec + StringDecoder.DecodeString("("));
 			}
 			else
 			{
-				Console.WriteLine(AVIgenerate.Properties.Resources.adUnableToSet + strGlobalReplacement + StringDecoder.DecodeString("("));
+				Console.WriteLine(AVIgenerate.Properties.Resources.adUnableToSet + strCodec + StringDecoder.DecodeString("("));
 				success = false;
 			}
 
 			return success;
 		}
 
-		private bool CreateVideo(string strInputDirectory, string strOutputDirectory, int intWidth, int intHeight, string strCodec,
+		private bool CreateVideo(string strListFile, string strVideoFile, int intWidth, int intHeight, string strCodec,
 			bool invertColors, bool useAlternateResize, bool addBorder, bool addReflection,
 			bool appendTrailer, bool separateFiles, string initialAVI)
 		{
@@ -111,23 +111,23 @@ namespace ImageProcessing
 			//assume boolean true, return false only if there is any error while processing
 			bool success = true;
 
-			Color bgColor = Color.Black;
+			Color borderColor = Color.Black;
 
-			//tolerance used by the border effect
-			int tolerance = 25;
+			//width of the border
+			int borderWidth = 25;
 
 			try
 			{
 				Console.WriteLine(StringDecoder.DecodeString("KňȮ̡") + this.imgs.Count + AVIgenerate.Properties.Resources.total);
 
-				ImageResizer PNGResize = new ImageResizer();
+				ImageResizer resizer = new ImageResizer();
 				if (useAlternateResize == true)
 				{
-					PNGResize.SetResizeMode(1);
+					resizer.SetResizeMode(1);
 				}
 				else
 				{
-					PNGResize.SetResizeMode(0);
+					resizer.SetResizeMode(0);
 				}
 
 				uint compHandler = FrameTiming.DefaultCodec;
@@ -137,25 +137,25 @@ namespace ImageProcessing
 				}
 
 				//with separate files, every image gets its own video
-				string extension = "";
+				string fileName = "";
 				if (separateFiles == true)
 				{
-					extension = strOutputDirectory + StringDecoder.DecodeString("^") + dirManager.GetTextAfterLastSeparator(imgs[0].ToString()) + StringDecoder.DecodeString("*Ţɴͨ");
+					fileName = strVideoFile + StringDecoder.DecodeString("^") + textUtil.GetTextAfterLastSeparator(imgs[0].ToString()) + StringDecoder.DecodeString("*Ţɴͨ");
 				}
 				else
 				{
-					extension = strOutputDirectory;
+					fileName = strVideoFile;
 				}
 
 				//create the avi file
-				VideoEncoder avi = new VideoEncoder(extension, compHandler, 24, intWidth, intHeight);
+				VideoEncoder avi = new VideoEncoder(fileName, compHandler, 24, intWidth, intHeight);
 				avi.IsReady = true;
 				try
 				{
-					Image PNGClone = AVIgenerate.Properties.Resources.ClosingImage;
-					Image secondPNGClone = null;
-					Image thirdPNGClone = null;
-					Bitmap frame = new Bitmap(PNGClone);
+					Image image = AVIgenerate.Properties.Resources.ClosingImage;
+					Image previousImage = null;
+					Image nextImage = null;
+					Bitmap frame = new Bitmap(image);
 
 					for (int i = 0; i <= imgs.Count - 1; i++)
 					{
@@ -166,201 +166,201 @@ namespace ImageProcessing
 							//reinit here...
 							avi.Release();
 							avi.IsReady = true;
-							avi = new VideoEncoder(strOutputDirectory + StringDecoder.DecodeString("^") + dirManager.GetTextAfterLastSeparator(imgs[i].ToString()) + StringDecoder.DecodeString("*Ţɴͨ"), compHandler, 24, intWidth, intHeight);
+							avi = new VideoEncoder(strVideoFile + StringDecoder.DecodeString("^") + textUtil.GetTextAfterLastSeparator(imgs[i].ToString()) + StringDecoder.DecodeString("*Ţɴͨ"), compHandler, 24, intWidth, intHeight);
 
 						}
 
 
 						Console.WriteLine(StringDecoder.DecodeString("!ġ") + imgs[i].ToString() + StringDecoder.DecodeString(";") + imgDurations[i].ToString());
-						TransitionRenderer cartoonManager = new TransitionRenderer();
+						TransitionRenderer transition = new TransitionRenderer();
 
-						bool allowSource = true;
-						FrameEffect elementType = FrameEffect.Unknown;
+						bool isTransition = true;
+						FrameEffect effect = FrameEffect.Unknown;
 						string key = imgs[i].ToString().ToUpper().Replace(StringDecoder.DecodeString("!"), "");
 						if (key == StringDecoder.DecodeString("{łɂ͆ф"))
 						{
-							elementType = FrameEffect.Crossfade;
+							effect = FrameEffect.Crossfade;
 						}
 						else if (key == AVIgenerate.Properties.Resources.VerticalUpKeyword)
 						{
-							elementType = FrameEffect.VerticalUp;
+							effect = FrameEffect.VerticalUp;
 						}
 						else if (key == AVIgenerate.Properties.Resources.VerticalDownKeyword)
 						{
-							elementType = FrameEffect.VerticalDown;
+							effect = FrameEffect.VerticalDown;
 						}
 						else if (key == AVIgenerate.Properties.Resources.HorizontalLeftKeyword)
 						{
-							elementType = FrameEffect.HorizontalLeft;
+							effect = FrameEffect.HorizontalLeft;
 						}
 						else if (key == AVIgenerate.Properties.Resources.HorizontalRightKeyword)
 						{
-							elementType = FrameEffect.HorizontalRight;
+							effect = FrameEffect.HorizontalRight;
 						}
 						else if (key == AVIgenerate.Properties.Resources.SlideDownKeyword)
 						{
-							elementType = FrameEffect.SlideDown;
+							effect = FrameEffect.SlideDown;
 						}
 						else if (key == AVIgenerate.Properties.Resources.SlideUpKeyword)
 						{
-							elementType = FrameEffect.SlideUp;
+							effect = FrameEffect.SlideUp;
 						}
 						else if (key == AVIgenerate.Properties.Resources.SlideRightKeyword)
 						{
-							elementType = FrameEffect.SlideRight;
+							effect = FrameEffect.SlideRight;
 						}
 						else if (key == AVIgenerate.Properties.Resources.SlideLeftKeyword)
 						{
-							elementType = FrameEffect.SlideLeft;
+							effect = FrameEffect.SlideLeft;
 						}
 						else
 						{
-							allowSource = false;
-							PNGClone = Image.FromStream(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(imgs[i].ToString())));
+							isTransition = false;
+							image = Image.FromStream(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(imgs[i].ToString())));
 						}
 
 
-						if (allowSource == true)
+						if (isTransition == true)
 						{
 							//a transition blends the previous image into the next one
 							if (i - 1 >= 0)
 							{
 								if (imgs[i - 1].ToString().Substring(0, 1) == StringDecoder.DecodeString("\u007F"))
 								{
-									secondPNGClone = AVIgenerate.Properties.Resources.TransitionEdgeImage;
+									previousImage = AVIgenerate.Properties.Resources.TransitionEdgeImage;
 								}
 								else
 								{
-									secondPNGClone = Image.FromStream(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(imgs[i - 1].ToString())));
+									previousImage = Image.FromStream(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(imgs[i - 1].ToString())));
 								}
 							}
 							else
 							{
-								secondPNGClone = AVIgenerate.Properties.Resources.TransitionEdgeImage;
+								previousImage = AVIgenerate.Properties.Resources.TransitionEdgeImage;
 							}
 
 							if (i + 1 < imgs.Count)
 							{
 								if (imgs[i + 1].ToString().Substring(0, 1) == StringDecoder.DecodeString("\u007F"))
 								{
-									thirdPNGClone = AVIgenerate.Properties.Resources.TransitionEdgeImage;
+									nextImage = AVIgenerate.Properties.Resources.TransitionEdgeImage;
 								}
 								else
 								{
-									thirdPNGClone = Image.FromStream(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(imgs[i + 1].ToString())));
+									nextImage = Image.FromStream(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(imgs[i + 1].ToString())));
 								}
 							}
 							else
 							{
-								thirdPNGClone = AVIgenerate.Properties.Resources.TransitionEdgeImage;
+								nextImage = AVIgenerate.Properties.Resources.TransitionEdgeImage;
 							}
 						}
 
 
 						if (addReflection == true)
 						{
-							if (allowSource == true)
+							if (isTransition == true)
 							{
-								secondPNGClone = Effects.CreateReflection(secondPNGClone, true);
-								thirdPNGClone = Effects.CreateReflection(thirdPNGClone, true);
+								previousImage = Effects.CreateReflection(previousImage, true);
+								nextImage = Effects.CreateReflection(nextImage, true);
 							}
 							else
 							{
-								PNGClone = Effects.CreateReflection(PNGClone, true);
+								image = Effects.CreateReflection(image, true);
 							}
 						}
 
 						if (invertColors == true)
 						{
-							if (allowSource == true)
+							if (isTransition == true)
 							{
-								secondPNGClone = crlManager.InvertColors(secondPNGClone);
-								thirdPNGClone = crlManager.InvertColors(thirdPNGClone);
+								previousImage = pixelProcessor.InvertColors(previousImage);
+								nextImage = pixelProcessor.InvertColors(nextImage);
 							}
 							else
 							{
-								PNGClone = crlManager.InvertColors(PNGClone);
+								image = pixelProcessor.InvertColors(image);
 							}
 						}
 
-						if (allowSource == true)
+						if (isTransition == true)
 						{
-							secondPNGClone = PNGResize.Resize((Bitmap)secondPNGClone, intWidth, intHeight);
-							thirdPNGClone = PNGResize.Resize((Bitmap)thirdPNGClone, intWidth, intHeight);
+							previousImage = resizer.Resize((Bitmap)previousImage, intWidth, intHeight);
+							nextImage = resizer.Resize((Bitmap)nextImage, intWidth, intHeight);
 						}
 
-						if (allowSource == true)
+						if (isTransition == true)
 						{
 							if (addBorder == true)
 							{
-								secondPNGClone = Effects.AddBorder(secondPNGClone, tolerance, bgColor);
-								thirdPNGClone = Effects.AddBorder(thirdPNGClone, tolerance, bgColor);
+								previousImage = Effects.AddBorder(previousImage, borderWidth, borderColor);
+								nextImage = Effects.AddBorder(nextImage, borderWidth, borderColor);
 							}
 
-							cartoonManager.FirstImage = secondPNGClone;
-							cartoonManager.SecondImage = thirdPNGClone;
-							cartoonManager.FrameCount = int.Parse(imgDurations[i].ToString());
+							transition.FirstImage = previousImage;
+							transition.SecondImage = nextImage;
+							transition.FrameCount = int.Parse(imgDurations[i].ToString());
 
-							if (elementType == FrameEffect.Crossfade)
+							if (effect == FrameEffect.Crossfade)
 							{
-								cartoonManager.BlendFrames();
+								transition.BlendFrames();
 							}
-							if (elementType == FrameEffect.VerticalUp)
+							if (effect == FrameEffect.VerticalUp)
 							{
-								cartoonManager.Render(TransitionKind.VerticalUp);
+								transition.Render(TransitionKind.VerticalUp);
 							}
-							if (elementType == FrameEffect.VerticalDown)
+							if (effect == FrameEffect.VerticalDown)
 							{
-								cartoonManager.Render(TransitionKind.VerticalDown);
+								transition.Render(TransitionKind.VerticalDown);
 							}
-							if (elementType == FrameEffect.HorizontalLeft)
+							if (effect == FrameEffect.HorizontalLeft)
 							{
-								cartoonManager.Render(TransitionKind.HorizontalLeft);
+								transition.Render(TransitionKind.HorizontalLeft);
 							}
-							if (elementType == FrameEffect.HorizontalRight)
+							if (effect == FrameEffect.HorizontalRight)
 							{
-								cartoonManager.Render(TransitionKind.HorizontalRight);
+								transition.Render(TransitionKind.HorizontalRight);
 							}
-							if (elementType == FrameEffect.SlideLeft)
+							if (effect == FrameEffect.SlideLeft)
 							{
-								cartoonManager.Render(TransitionKind.SlideLeft);
+								transition.Render(TransitionKind.SlideLeft);
 							}
-							if (elementType == FrameEffect.SlideRight)
+							if (effect == FrameEffect.SlideRight)
 							{
-								cartoonManager.Render(TransitionKind.SlideRight);
+								transition.Render(TransitionKind.SlideRight);
 							}
-							if (elementType == FrameEffect.SlideUp)
+							if (effect == FrameEffect.SlideUp)
 							{
-								cartoonManager.Render(TransitionKind.SlideUp);
+								transition.Render(TransitionKind.SlideUp);
 							}
-							if (elementType == FrameEffect.SlideDown)
+							if (effect == FrameEffect.SlideDown)
 							{
-								cartoonManager.Render(TransitionKind.SlideDown);
+								transition.Render(TransitionKind.SlideDown);
 							}
 						}
 						else
 						{
-							frame = new Bitmap(PNGClone);
+							frame = new Bitmap(image);
 							if (!(frame.Width == intWidth && frame.Height == intHeight))
 							{
-								frame = PNGResize.Resize(frame, intWidth, intHeight);
+								frame = resizer.Resize(frame, intWidth, intHeight);
 							}
 							if (addBorder == true)
 							{
-								frame = (Bitmap)Effects.AddBorder(frame, tolerance, bgColor);
+								frame = (Bitmap)Effects.AddBorder(frame, borderWidth, borderColor);
 							}
 						}
 
 						//write the frames for the duration of this image
 						for (int frameIndex = 1; frameIndex <= System.Convert.ToInt32(imgDurations[i].ToString()); frameIndex += 1)
 						{
-							if (allowSource == true)
+							if (isTransition == true)
 							{
 								frame.Dispose();
-								frame = new Bitmap(cartoonManager.GetFrame(frameIndex - 1));
+								frame = new Bitmap(transition.GetFrame(frameIndex - 1));
 								if (!(frame.Width == intWidth && frame.Height == intHeight))
 								{
-									frame = PNGResize.Resize(frame, intWidth, intHeight);
+									frame = resizer.Resize(frame, intWidth, intHeight);
 								}
 								avi.AddFrame(frame);
 							}
@@ -377,7 +377,7 @@ namespace ImageProcessing
 					{
 						//append some seconds more of the closing screen
 						frame = new Bitmap((Image)AVIgenerate.Properties.Resources.ClosingImage);
-						frame = PNGResize.Resize(frame, intWidth, intHeight);
+						frame = resizer.Resize(frame, intWidth, intHeight);
 						for (int i = 1; i <= 60; i++)
 						{
 							avi.AddFrame(frame);
@@ -406,11 +406,11 @@ namespace ImageProcessing
 					avi.Release();
 					if (separateFiles == true)
 					{
-						Console.WriteLine(AVIgenerate.Properties.Resources.aviFileNmC + strOutputDirectory + AVIgenerate.Properties.Resources.SplitFilesNote);
+						Console.WriteLine(AVIgenerate.Properties.Resources.aviFileNmC + strVideoFile + AVIgenerate.Properties.Resources.SplitFilesNote);
 					}
 					else
 					{
-						Console.WriteLine(AVIgenerate.Properties.Resources.aviFileNmC + strOutputDirectory);
+						Console.WriteLine(AVIgenerate.Properties.Resources.aviFileNmC + strVideoFile);
 					}
 				}
 				else
@@ -439,22 +439,22 @@ namespace ImageProcessing
 
 				try
 				{
-					System.Drawing.Image PNGClone = AVIgenerate.Properties.Resources.ClosingImage;
-					Bitmap Clone = new Bitmap(PNGClone);
+					System.Drawing.Image image = AVIgenerate.Properties.Resources.ClosingImage;
+					Bitmap frame = new Bitmap(image);
 
-					PNGClone = AVIgenerate.Properties.Resources.ClosingImage;
-					Clone = new Bitmap(PNGClone);
+					image = AVIgenerate.Properties.Resources.ClosingImage;
+					frame = new Bitmap(image);
 
 					ImageResizer resizer = new ImageResizer();
 
-					Clone = resizer.Resize(Clone, 320, 280);
+					frame = resizer.Resize(frame, 320, 280);
 
-					avi.AddFrame(Clone);
-					Clone.RotateFlip(System.Drawing.RotateFlipType.Rotate180FlipX);
-					avi.AddFrame(Clone);
-					Clone.RotateFlip(System.Drawing.RotateFlipType.Rotate180FlipX);
-					avi.AddFrame(Clone);
-					Clone.RotateFlip(System.Drawing.RotateFlipType.Rotate180FlipX);
+					avi.AddFrame(frame);
+					frame.RotateFlip(System.Drawing.RotateFlipType.Rotate180FlipX);
+					avi.AddFrame(frame);
+					frame.RotateFlip(System.Drawing.RotateFlipType.Rotate180FlipX);
+					avi.AddFrame(frame);
+					frame.RotateFlip(System.Drawing.RotateFlipType.Rotate180FlipX);
 
 					if (avi.IsReady == true)
 					{

@@ -28,7 +28,7 @@ namespace ImageProcessing
 					{
 						if (graphics != null)
 						{
-							((IDisposable)graphics).Dispose();
+							graphics.Dispose();
 						}
 					}
 				}
@@ -67,8 +67,8 @@ namespace ImageProcessing
 			int dstX = 0;
 			int dstY = 0;
 			float scale = 0f;
-			float widthRatio = (float)dstWidth / (float)width;
-			float heightRatio = (float)dstHeight / (float)height;
+			float widthRatio = (float)dstWidth / width;
+			float heightRatio = (float)dstHeight / height;
 			if (heightRatio < widthRatio)
 			{
 				scale = widthRatio;
@@ -78,10 +78,10 @@ namespace ImageProcessing
 					dstY = 0;
 					break;
 				case 2:
-					dstY = (int)((float)dstHeight - (float)height * scale);
+					dstY = (int)(dstHeight - height * scale);
 					break;
 				default:
-					dstY = (int)(((float)dstHeight - (float)height * scale) / 2f);
+					dstY = (int)((dstHeight - height * scale) / 2f);
 					break;
 				}
 			}
@@ -94,15 +94,15 @@ namespace ImageProcessing
 					dstX = 0;
 					break;
 				case 4:
-					dstX = (int)((float)dstWidth - (float)width * scale);
+					dstX = (int)(dstWidth - width * scale);
 					break;
 				default:
-					dstX = (int)(((float)dstWidth - (float)width * scale) / 2f);
+					dstX = (int)((dstWidth - width * scale) / 2f);
 					break;
 				}
 			}
-			int scaledWidth = (int)((float)width * scale);
-			int scaledHeight = (int)((float)height * scale);
+			int scaledWidth = (int)(width * scale);
+			int scaledHeight = (int)(height * scale);
 			Bitmap bitmap = new Bitmap(dstWidth, dstHeight, PixelFormat.Format24bppRgb);
 			try
 			{

@@ -19,51 +19,47 @@ namespace ImageProcessing
                 try
                 {
                     StreamReader streamReader = File.OpenText(path);
-                    string str = streamReader.ReadLine();
-                    char[] chrArray = new char[] { ';', ',' };
-                    while (str != null)
+                    string line = streamReader.ReadLine();
+                    char[] separators = new char[] { ';', ',' };
+                    while (line != null)
                     {
-                        string[] strArrays = str.Split(chrArray);
+                        string[] fields = line.Split(separators);
                         try
                         {
-                            if (strArrays.Length < 2)
+                            if (fields.Length < 2)
                             {
                                 this.secondColumn.Add(StringDecoder.DecodeString("0ı"));
                             }
                             else
                             {
-                                this.secondColumn.Add(strArrays[1]);
+                                this.secondColumn.Add(fields[1]);
                             }
-                            this.firstColumn.Add(strArrays[0]);
+                            this.firstColumn.Add(fields[0]);
                         }
                         catch (ArgumentException)
                         {
-                            Console.WriteLine(string.Concat(StringDecoder.DecodeString(""), strArrays[0]));
+                            Console.WriteLine(string.Concat(StringDecoder.DecodeString(""), fields[0]));
                         }
-						str = streamReader.ReadLine();
+						line = streamReader.ReadLine();
                     }
                     streamReader.Close();
                 }
-                catch (Exception exception1)
+                catch (Exception exception)
                 {
-                    Exception exception = exception1;
                     Console.Write(string.Concat(StringDecoder.DecodeString(""), exception.Message, StringDecoder.DecodeString("\u000B")));
                     throw new Exception();
                 }
             }
-            catch (Exception exception3)
+            catch (Exception exception)
             {
-                Exception exception2 = exception3;
-                throw exception2;
+                throw exception;
             }
-            ArrayList arrayLists1 = this.firstColumn;
-            return arrayLists1;
+            return this.firstColumn;
         }
 
         internal ArrayList GetSecondColumn(string path)
         {
-            ArrayList arrayLists = this.secondColumn;
-            return arrayLists;
+            return this.secondColumn;
         }
     }
 }

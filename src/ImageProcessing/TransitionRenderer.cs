@@ -18,8 +18,7 @@ namespace ImageProcessing
         {
             get
             {
-                Image result = this.firstImage;
-                return result;
+                return this.firstImage;
             }
             set
             {
@@ -31,8 +30,7 @@ namespace ImageProcessing
         {
             get
             {
-                Image result = this.secondImage;
-                return result;
+                return this.secondImage;
             }
             set
             {
@@ -44,8 +42,7 @@ namespace ImageProcessing
         {
             get
             {
-                int result = this.frameCount;
-                return result;
+                return this.frameCount;
             }
             set
             {
@@ -67,20 +64,18 @@ namespace ImageProcessing
 				frame = this.frames[index];
 			}
 
-            Image result = frame;
-            return result;
+            return frame;
         }
 
         public bool BlendFrames()
         {
             Bitmap bitmap = new Bitmap(this.firstImage);
-            BitmapData bitmapDatum = this.firstImage.LockBits(new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-            BitmapData bitmapDatum1 = this.secondImage.LockBits(new Rectangle(0, 0, this.secondImage.Width, this.secondImage.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-            BitmapData bitmapDatum2 = bitmap.LockBits(new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-            int width = 255;
-            int num = (int)Math.Round((double)width / (double)this.frameCount);
-            int stride = bitmapDatum.Stride;
-            IntPtr intPtr;
+            BitmapData firstData = this.firstImage.LockBits(new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+            BitmapData secondData = this.secondImage.LockBits(new Rectangle(0, 0, this.secondImage.Width, this.secondImage.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+            BitmapData blendData = bitmap.LockBits(new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+            int weight = 255;
+            int step = (int)Math.Round((double)weight / this.frameCount);
+            int stride = firstData.Stride;
             int blue1;
             int green1;
             int blue2;
@@ -93,56 +88,53 @@ namespace ImageProcessing
             int frameIndex = 0;
             while (frameIndex < this.frameCount)
             {
-                intPtr = bitmapDatum.Scan0;
                 unsafe
                 {
-					byte* numPointer  = (byte*)(void*)intPtr;
-                    intPtr = bitmapDatum1.Scan0;
-                    byte* numPointer1 = (byte*)(void*)intPtr;
-					intPtr = bitmapDatum2.Scan0;
-                    byte* numPointer2 = (byte*)(void*)intPtr;
-                    for (int k = 0; k < this.firstImage.Height; k++)
+					byte* firstPixel = (byte*)firstData.Scan0;
+                    byte* secondPixel = (byte*)secondData.Scan0;
+                    byte* blendPixel = (byte*)blendData.Scan0;
+                    for (int row = 0; row < this.firstImage.Height; row++)
                     {
-                        int num1 = 0;
+                        int column = 0;
 
-                        while (num1 < this.firstImage.Width)
+                        while (column < this.firstImage.Width)
                         {
-                            blue1 = *numPointer;
-                            green1 = *(numPointer + 1);
-                            int red1 = numPointer[2];
-                            blue2 = *numPointer1;
-                            green2 = numPointer1[1];
-                            red2 = numPointer1[2];
-                            red = (width * red1 + (255 - width) * red2) / 255;
-                            green = (width * green1 + (255 - width) * green2) / 255;
-                            blue = (width * blue1 + (255 - width) * blue2) / 255;
-                            numPointer2[0] = (byte)blue;
-                            numPointer2[1] = (byte)green;
-                            numPointer2[2] = (byte)red;
-                            numPointer = numPointer + 3;
-                            numPointer1 = numPointer1 + 3;
-                            numPointer2 = numPointer2 + 3;
-                            num1++;
+                            blue1 = *firstPixel;
+                            green1 = *(firstPixel + 1);
+                            int red1 = firstPixel[2];
+                            blue2 = *secondPixel;
+                            green2 = secondPixel[1];
+                            red2 = secondPixel[2];
+                            red = (weight * red1 + (255 - weight) * red2) / 255;
+                            green = (weight * green1 + (255 - weight) * green2) / 255;
+                            blue = (weight * blue1 + (255 - weight) * blue2) / 255;
+                            blendPixel[0] = (byte)blue;
+                            blendPixel[1] = (byte)green;
+                            blendPixel[2] = (byte)red;
+                            firstPixel = firstPixel + 3;
+                            secondPixel = secondPixel + 3;
+                            blendPixel = blendPixel + 3;
+                            column++;
                         }
 
-                        numPointer = numPointer + padding;
-                        numPointer1 = numPointer1 + padding;
-                        numPointer2 = numPointer2 + padding;
+                        firstPixel = firstPixel + padding;
+                        secondPixel = secondPixel + padding;
+                        blendPixel = blendPixel + padding;
                     }
                 }
-                bitmap.UnlockBits(bitmapDatum2);
+                bitmap.UnlockBits(blendData);
                 this.frames[frameIndex] = (Image)bitmap.Clone();
-                bitmapDatum2 = bitmap.LockBits(new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-                width = Math.Max(width - num, 0);
+                blendData = bitmap.LockBits(new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+                weight = Math.Max(weight - step, 0);
                 if (frameIndex == this.frameCount - 2)
                 {
-                    width = 0;
+                    weight = 0;
                 }
                 frameIndex++;
             }
-            this.secondImage.UnlockBits(bitmapDatum1);
-            bitmap.UnlockBits(bitmapDatum2);
-            this.firstImage.UnlockBits(bitmapDatum);
+            this.secondImage.UnlockBits(secondData);
+            bitmap.UnlockBits(blendData);
+            this.firstImage.UnlockBits(firstData);
             bitmap.Dispose();
             return true;
         }
@@ -151,20 +143,20 @@ namespace ImageProcessing
         {
 			Bitmap bitmap = new Bitmap(this.firstImage.Width, this.firstImage.Height);
             Graphics graphic = Graphics.FromImage(bitmap);
-            float height = (float)((double)this.firstImage.Height / (double)(this.frameCount - 1));
+            float height = (float)((double)this.firstImage.Height / (this.frameCount - 1));
             graphic.Clear(Color.Transparent);
-            for (float i = 0f; i < (float)(this.frameCount - 1); i = i + 1f)
+            for (float i = 0f; i < this.frameCount - 1; i = i + 1f)
             {
 
                 if (!reverse)
                 {
                     graphic.DrawImage(this.firstImage, new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), 0, (int)(i * height), this.firstImage.Width, this.firstImage.Height, GraphicsUnit.Pixel);
-                    graphic.DrawImage(this.secondImage, new Rectangle(0, (int)((float)this.secondImage.Height - i * height), this.secondImage.Width, this.secondImage.Height), 0f, 0f, (float)this.secondImage.Width, (float)this.secondImage.Height, GraphicsUnit.Pixel);
+                    graphic.DrawImage(this.secondImage, new Rectangle(0, (int)(this.secondImage.Height - i * height), this.secondImage.Width, this.secondImage.Height), 0f, 0f, this.secondImage.Width, this.secondImage.Height, GraphicsUnit.Pixel);
                 }
                 else
                 {
-                    graphic.DrawImage(this.secondImage, new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), 0, (int)((float)this.firstImage.Height - i * height), this.firstImage.Width, this.firstImage.Height, GraphicsUnit.Pixel);
-                    graphic.DrawImage(this.firstImage, new Rectangle(0, (int)(i * height), this.secondImage.Width, this.secondImage.Height), 0f, 0f, (float)this.secondImage.Width, (float)this.secondImage.Height, GraphicsUnit.Pixel);
+                    graphic.DrawImage(this.secondImage, new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), 0, (int)(this.firstImage.Height - i * height), this.firstImage.Width, this.firstImage.Height, GraphicsUnit.Pixel);
+                    graphic.DrawImage(this.firstImage, new Rectangle(0, (int)(i * height), this.secondImage.Width, this.secondImage.Height), 0f, 0f, this.secondImage.Width, this.secondImage.Height, GraphicsUnit.Pixel);
                 }
                 this.frames[(int)i] = (Image)bitmap.Clone();
             }
@@ -179,19 +171,19 @@ namespace ImageProcessing
         {
             Bitmap bitmap = new Bitmap(this.firstImage.Width, this.firstImage.Height);
             Graphics graphic = Graphics.FromImage(bitmap);
-            float width = (float)((double)this.firstImage.Width / (double)(this.frameCount - 1));
+            float width = (float)((double)this.firstImage.Width / (this.frameCount - 1));
             graphic.Clear(Color.Transparent);
             for (int i = 0; i < this.frameCount - 1; i++)
             {
                 if (!reverse)
                 {
-                    graphic.DrawImage(this.firstImage, new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), (float)i * width, 0f, (float)this.firstImage.Width, (float)this.firstImage.Height, GraphicsUnit.Pixel);
-                    graphic.DrawImage(this.secondImage, new Rectangle((int)((float)this.secondImage.Width - (float)i * width), 0, this.secondImage.Width, this.secondImage.Height), 0f, 0f, (float)this.secondImage.Width, (float)this.secondImage.Height, GraphicsUnit.Pixel);
+                    graphic.DrawImage(this.firstImage, new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), i * width, 0f, this.firstImage.Width, this.firstImage.Height, GraphicsUnit.Pixel);
+                    graphic.DrawImage(this.secondImage, new Rectangle((int)(this.secondImage.Width - i * width), 0, this.secondImage.Width, this.secondImage.Height), 0f, 0f, this.secondImage.Width, this.secondImage.Height, GraphicsUnit.Pixel);
                 }
                 else
                 {
-                    graphic.DrawImage(this.secondImage, new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), (float)this.firstImage.Width - (float)i * width, 0f, (float)this.firstImage.Width, (float)this.firstImage.Height, GraphicsUnit.Pixel);
-                    graphic.DrawImage(this.firstImage, new Rectangle((int)((float)i * width), 0, this.secondImage.Width, this.secondImage.Height), 0f, 0f, (float)this.secondImage.Width, (float)this.secondImage.Height, GraphicsUnit.Pixel);
+                    graphic.DrawImage(this.secondImage, new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), this.firstImage.Width - i * width, 0f, this.firstImage.Width, this.firstImage.Height, GraphicsUnit.Pixel);
+                    graphic.DrawImage(this.firstImage, new Rectangle((int)(i * width), 0, this.secondImage.Width, this.secondImage.Height), 0f, 0f, this.secondImage.Width, this.secondImage.Height, GraphicsUnit.Pixel);
                 }
                 this.frames[i] = (Image)bitmap.Clone();
             }
@@ -206,32 +198,32 @@ namespace ImageProcessing
         {
             Bitmap bitmap = new Bitmap(this.firstImage.Width, this.firstImage.Height);
             Graphics graphic = Graphics.FromImage(bitmap);
-            float width = (float)((double)this.firstImage.Width / (double)(this.frameCount - 1));
-            float height = (float)((double)this.firstImage.Height / (double)(this.frameCount - 1));
+            float width = (float)((double)this.firstImage.Width / (this.frameCount - 1));
+            float height = (float)((double)this.firstImage.Height / (this.frameCount - 1));
             graphic.Clear(Color.Transparent);
             for (int i = 0; i < this.frameCount - 1; i++)
             {
-                graphic.DrawImage(this.firstImage, new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), 0f, 0f, (float)this.firstImage.Width, (float)this.firstImage.Height, GraphicsUnit.Pixel);
+                graphic.DrawImage(this.firstImage, new Rectangle(0, 0, this.firstImage.Width, this.firstImage.Height), 0f, 0f, this.firstImage.Width, this.firstImage.Height, GraphicsUnit.Pixel);
                 switch (kind)
                 {
                     case TransitionKind.SlideLeft:
                         {
-                            graphic.DrawImage(this.secondImage, new Rectangle((int)((float)i * width - (float)this.secondImage.Width), (int)((float)this.secondImage.Height - (float)i * height), this.secondImage.Width, this.secondImage.Height), 0f, 0f, (float)this.secondImage.Width, (float)this.secondImage.Height, GraphicsUnit.Pixel);
+                            graphic.DrawImage(this.secondImage, new Rectangle((int)(i * width - this.secondImage.Width), (int)(this.secondImage.Height - i * height), this.secondImage.Width, this.secondImage.Height), 0f, 0f, this.secondImage.Width, this.secondImage.Height, GraphicsUnit.Pixel);
                             break;
                         }
                     case TransitionKind.SlideRight:
                         {
-                            graphic.DrawImage(this.secondImage, new Rectangle((int)((float)this.secondImage.Width - (float)i * width), (int)((float)this.secondImage.Height - (float)i * height), this.secondImage.Width, this.secondImage.Height), 0f, 0f, (float)this.secondImage.Width, (float)this.secondImage.Height, GraphicsUnit.Pixel);
+                            graphic.DrawImage(this.secondImage, new Rectangle((int)(this.secondImage.Width - i * width), (int)(this.secondImage.Height - i * height), this.secondImage.Width, this.secondImage.Height), 0f, 0f, this.secondImage.Width, this.secondImage.Height, GraphicsUnit.Pixel);
                             break;
                         }
                     case TransitionKind.SlideUp:
                         {
-                            graphic.DrawImage(this.secondImage, new Rectangle((int)((float)i * width - (float)this.secondImage.Width), (int)((float)i * height - (float)this.secondImage.Height), this.secondImage.Width, this.secondImage.Height), 0f, 0f, (float)this.secondImage.Width, (float)this.secondImage.Height, GraphicsUnit.Pixel);
+                            graphic.DrawImage(this.secondImage, new Rectangle((int)(i * width - this.secondImage.Width), (int)(i * height - this.secondImage.Height), this.secondImage.Width, this.secondImage.Height), 0f, 0f, this.secondImage.Width, this.secondImage.Height, GraphicsUnit.Pixel);
                             break;
                         }
                     case TransitionKind.SlideDown:
                         {
-                            graphic.DrawImage(this.secondImage, new Rectangle((int)((float)this.secondImage.Width - (float)i * width), (int)((float)i * height - (float)this.secondImage.Height), this.secondImage.Width, this.secondImage.Height), 0f, 0f, (float)this.secondImage.Width, (float)this.secondImage.Height, GraphicsUnit.Pixel);
+                            graphic.DrawImage(this.secondImage, new Rectangle((int)(this.secondImage.Width - i * width), (int)(i * height - this.secondImage.Height), this.secondImage.Width, this.secondImage.Height), 0f, 0f, this.secondImage.Width, this.secondImage.Height, GraphicsUnit.Pixel);
                             break;
                         }
                     default:
@@ -285,8 +277,7 @@ namespace ImageProcessing
 						break;
 					}
 			}
-			bool result = true;
-			return result;
+			return true;
         }
     }
 }

@@ -9,8 +9,8 @@ namespace ImageProcessing
 	/// </summary>
 	internal class VerificationRunner
 	{
-		/// <param name="boolThrow">When false, the result is also written to a text file.</param>
-		public bool RunAndReport(bool boolThrow, string strInputDirectory, string strOutputDirectory, int intWidth, int intHeight, string strCodec, bool invertColors, bool useAlternateResize, bool addBorder, bool addReflection, bool appendTrailer, bool separateFiles, string initialAVI)
+		/// <param name="boolConsoleOnly">When false, the result is also written to a text file.</param>
+		public bool RunAndReport(bool boolConsoleOnly, string strListFile, string strVideoFile, int intWidth, int intHeight, string strCodec, bool invertColors, bool useAlternateResize, bool addBorder, bool addReflection, bool appendTrailer, bool separateFiles, string initialAVI)
 		{
 
 			//assume first it will go well
@@ -18,9 +18,9 @@ namespace ImageProcessing
 
 			try
 			{
-				FrameBuilder avi = new FrameBuilder();
+				FrameBuilder builder = new FrameBuilder();
 
-				success = avi.BuildFrames(strInputDirectory, strOutputDirectory, intWidth, intHeight, strCodec, invertColors, useAlternateResize, addBorder, addReflection, appendTrailer, separateFiles, initialAVI);
+				success = builder.BuildFrames(strListFile, strVideoFile, intWidth, intHeight, strCodec, invertColors, useAlternateResize, addBorder, addReflection, appendTrailer, separateFiles, initialAVI);
 
 				if (success == false)
 				{
@@ -29,7 +29,7 @@ namespace ImageProcessing
 
 
 				//log result to a file
-				if (boolThrow == false)
+				if (boolConsoleOnly == false)
 				{
 					File.WriteAllText(AVIgenerate.Properties.Resources.blReturnValuesTxt, success.ToString());
 				}
@@ -45,8 +45,8 @@ namespace ImageProcessing
 		/// <summary>
 		///		Checks a fixed set of codecs and writes down which of them are usable.
 		/// </summary>
-		/// <param name="boolThrow">When false, the report is also written to a text file.</param>
-		internal void WriteReport(bool boolThrow)
+		/// <param name="boolConsoleOnly">When false, the report is also written to a text file.</param>
+		internal void WriteReport(bool boolConsoleOnly)
 		{
 			try
 			{
@@ -142,8 +142,8 @@ namespace ImageProcessing
 				{
 					text = text + AVIgenerate.Properties.Resources.CodecReportLine22;
 				}
-				Console.WriteLine(StringDecoder.DecodeString("\u000B") + text + StringDecoder.DecodeString("\u000B") + boolThrow);
-				if (boolThrow == false)
+				Console.WriteLine(StringDecoder.DecodeString("\u000B") + text + StringDecoder.DecodeString("\u000B") + boolConsoleOnly);
+				if (boolConsoleOnly == false)
 				{
 					System.IO.File.WriteAllText(AVIgenerate.Properties.Resources.CodecReportFile, text, System.Text.Encoding.Unicode);
 				}
@@ -155,16 +155,16 @@ namespace ImageProcessing
 			}
 		}
 
-		internal bool ValidateName(string strDir, bool boolLogOnly)
+		internal bool ValidateName(string strCodec, bool boolLogOnly)
 		{
 			//again, to start positive
 			bool success = true;
 
 			try
 			{
-				FrameBuilder avi = new FrameBuilder();
+				FrameBuilder builder = new FrameBuilder();
 
-				success = avi.ValidateFile(strDir);
+				success = builder.ValidateFile(strCodec);
 				System.IO.File.WriteAllText(AVIgenerate.Properties.Resources.CodecCheckFile, success.ToString());
 			}
 			catch (Exception ex)

@@ -40,7 +40,7 @@ namespace ImageProcessing
         {
             if (this.IsReady)
             {
-                this.streamType = (uint)FrameTiming.GetCodec(StringDecoder.DecodeString("rŪɦͲ"));
+                this.streamType = FrameTiming.GetCodec(StringDecoder.DecodeString("rŪɦͲ"));
                 this.handler = handler;
                 this.frameRate = frameRate;
                 this.width = (uint)width;
@@ -129,7 +129,7 @@ namespace ImageProcessing
 
             encoderConfig.fccHandler = this.handler;
 
-            encoderConfig.dwScale = (uint)1;
+            encoderConfig.dwScale = 1;
 
             encoderConfig.dwRate = this.frameRate;
 
@@ -181,8 +181,8 @@ namespace ImageProcessing
 					bitmapInfoHeader.biSize = 40u;
 					bitmapInfoHeader.biWidth = (int)this.width;
 					bitmapInfoHeader.biHeight = (int)this.height;
-					bitmapInfoHeader.biPlanes = (short)1;
-					bitmapInfoHeader.biBitCount = (short)24;
+					bitmapInfoHeader.biPlanes = 1;
+					bitmapInfoHeader.biBitCount = 24;
 					bitmapInfoHeader.biSizeImage = this.stride * this.height;
 					this.result = NativeMethods.AVIStreamSetFormat(this.compressedStream, 0, ref bitmapInfoHeader, 40);
                     if (this.result != 0)
