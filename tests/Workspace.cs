@@ -98,7 +98,7 @@ namespace AviConversion.Tests
         {
             ImageDocument document = new ImageDocument(avi, true);
             Frame video = document.AddFrame();
-            Bitmap[] frames = new Bitmap[NativeMethods.AVIStreamLength(video.Buffer.ToInt32())];
+            Bitmap[] frames = new Bitmap[NativeMethods.AVIStreamLength(video.AviStream.ToInt32())];
             video.OpenFrames();
             for (int i = 0; i < frames.Length; i++)
                 frames[i] = video.GetBitmap(i);

@@ -4,35 +4,35 @@ namespace Avi.Conversion
 {
     public abstract class CaptureSource
     {
-        protected int width;
-        protected IntPtr bufferPointer;
-        protected IntPtr alternateBufferPointer;
-        protected bool isOpen;
+        protected int aviFile;
+        protected IntPtr aviStream;
+        protected IntPtr compressedStream;
+        protected bool isCompressed;
 
         public abstract void ExportStream(string path);
 
-        internal int Width
+        internal int AviFile
         {
-            get { return width; }
+            get { return aviFile; }
         }
 
-        internal virtual IntPtr Buffer
+        internal virtual IntPtr AviStream
         {
-            get { return bufferPointer; }
+            get { return aviStream; }
         }
 
-        internal bool IsOpen
+        internal bool IsCompressed
         {
-            get { return isOpen; }
+            get { return isCompressed; }
         }
 
         public virtual void Close()
         {
-            if (isOpen)
+            if (isCompressed)
             {
-                NativeMethods.AVIStreamRelease(alternateBufferPointer);
+                NativeMethods.AVIStreamRelease(compressedStream);
             }
-            NativeMethods.AVIStreamRelease(this.Buffer);
+            NativeMethods.AVIStreamRelease(this.AviStream);
         }
 
         protected CaptureSource()

@@ -25,8 +25,8 @@ namespace Avi.Conversion
 
         public CaptureStream(int file, IntPtr stream)
         {
-            width = file;
-            bufferPointer = stream;
+            aviFile = file;
+            aviStream = stream;
             int size = Marshal.SizeOf(this.format);
             NativeMethods.AVIStreamReadFormat(stream, 0, ref this.format, ref size);
             ReadHeader(stream);
@@ -45,18 +45,18 @@ namespace Avi.Conversion
 
         public EncoderConfig ReadHeader()
         {
-            if (!isOpen)
+            if (!isCompressed)
             {
-                return ReadHeader(bufferPointer);
+                return ReadHeader(aviStream);
             }
-            return ReadHeader(alternateBufferPointer);
+            return ReadHeader(compressedStream);
         }
 
         public NativeMethods.ColorInfo ReadProperties()
         {
             NativeMethods.ColorInfo properties = default(NativeMethods.ColorInfo);
             int size = Marshal.SizeOf(properties);
-            NativeMethods.AVIStreamReadFormat(bufferPointer, 0, ref properties, ref size);
+            NativeMethods.AVIStreamReadFormat(aviStream, 0, ref properties, ref size);
             return properties;
         }
 
@@ -64,9 +64,9 @@ namespace Avi.Conversion
         {
             header = ReadHeader();
             properties = ReadProperties();
-            length = (int)(NativeMethods.AVIStreamLength(bufferPointer.ToInt32()) * header.dwSampleSize);
+            length = (int)(NativeMethods.AVIStreamLength(aviStream.ToInt32()) * header.dwSampleSize);
             IntPtr buffer = Marshal.AllocHGlobal(length);
-            int result = NativeMethods.AVIStreamRead(bufferPointer, 0, length, buffer, length, 0, 0);
+            int result = NativeMethods.AVIStreamRead(aviStream, 0, length, buffer, length, 0, 0);
             if (result != 0)
             {
                 Marshal.FreeHGlobal(buffer);
@@ -89,7 +89,7 @@ namespace Avi.Conversion
             options.lpParms = new IntPtr(0);
             options.cbParms = 0u;
             options.dwInterleaveEvery = 0u;
-            NativeMethods.AVISaveV(path, 0, 0, 1, ref bufferPointer, ref options);
+            NativeMethods.AVISaveV(path, 0, 0, 1, ref aviStream, ref options);
         }
     }
 }

@@ -32,8 +32,8 @@ namespace Avi.Conversion
         /// </summary>
         public Frame(int file, IntPtr stream)
         {
-            width = file;
-            bufferPointer = stream;
+            aviFile = file;
+            aviStream = stream;
             EncoderConfig info = new EncoderConfig();
             NativeMethods.AVIStreamInfo(stream, ref info, Marshal.SizeOf(info));
             rate = (double)info.dwRate / info.dwScale;
@@ -52,7 +52,7 @@ namespace Avi.Conversion
         /// </summary>
         public Frame(int file, bool mode, double rate, int w, int h, int stride, PixelFormat p)
         {
-            width = file;
+            aviFile = file;
             this.rate = rate;
             frameWidth = w;
             frameHeight = h;
@@ -62,8 +62,8 @@ namespace Avi.Conversion
             if (mode)
             {
                 SessionParams options = new SessionParams();
-                options.fccType = (uint)NativeMethods.StreamTypeVideo;
-                NativeMethods.AVISaveOptions(IntPtr.Zero, (uint)3, 1, ref bufferPointer, ref options);
+                options.fccType = NativeMethods.StreamTypeVideo;
+                NativeMethods.AVISaveOptions(IntPtr.Zero, 3, 1, ref aviStream, ref options);
                 Compress(options);
                 NativeMethods.AVISaveOptionsFree(1, ref options);
             }
@@ -93,7 +93,7 @@ namespace Avi.Conversion
         private void CreateStream()
         {
             EncoderConfig info = new EncoderConfig();
-            info.fccType = (uint)NativeMethods.StreamTypeVideo;
+            info.fccType = NativeMethods.StreamTypeVideo;
             info.fccHandler = FrameTiming.DefaultCodec;
             info.dwScale = 1000;
             info.dwRate = (uint)(rate * 1000);
@@ -101,17 +101,17 @@ namespace Avi.Conversion
             info.dwQuality = uint.MaxValue;
             info.rcFrameRight = (uint)frameWidth;
             info.rcFrameBottom = (uint)frameHeight;
-            int result = NativeMethods.AVIFileCreateStream(width, out bufferPointer, ref info);
+            int result = NativeMethods.AVIFileCreateStream(aviFile, out aviStream, ref info);
             if (result != 0)
                 throw new Exception("ストリームを生成できませんでした．" + result.ToString());
         }
 
         private void Compress(SessionParams options)
         {
-            int result = NativeMethods.AVIMakeCompressedStream(out alternateBufferPointer, bufferPointer, ref options, 0);
+            int result = NativeMethods.AVIMakeCompressedStream(out compressedStream, aviStream, ref options, 0);
             if (result != 0)
                 throw new Exception("ストリームを生成できませんでした．" + result.ToString());
-            isOpen = true;
+            isCompressed = true;
         }
 
         private void SetFormat()
@@ -123,7 +123,7 @@ namespace Avi.Conversion
             header.biPlanes = 1;
             header.biBitCount = (short)Image.GetPixelFormatSize(pixelFormat);
             header.biSizeImage = (uint)(stride * frameHeight);
-            int result = NativeMethods.AVIStreamSetFormat(isOpen ? alternateBufferPointer : bufferPointer, 0, ref header, 40);
+            int result = NativeMethods.AVIStreamSetFormat(isCompressed ? compressedStream : aviStream, 0, ref header, 40);
             if (result != 0)
                 throw new Exception("ストリームを生成できませんでした．" + result.ToString());
         }
@@ -139,7 +139,7 @@ namespace Avi.Conversion
                 Marshal.Copy(new IntPtr(data.Scan0.ToInt64() + (long)y * data.Stride), bits, (frameHeight - 1 - y) * stride, stride);
             frame.UnlockBits(data);
             GCHandle pinned = GCHandle.Alloc(bits, GCHandleType.Pinned);
-            int result = NativeMethods.AVIStreamWrite(isOpen ? alternateBufferPointer : bufferPointer, frameCount, 1, pinned.AddrOfPinnedObject(), bits.Length, 0, 0, 0);
+            int result = NativeMethods.AVIStreamWrite(isCompressed ? compressedStream : aviStream, frameCount, 1, pinned.AddrOfPinnedObject(), bits.Length, 0, 0, 0);
             pinned.Free();
             if (result != 0)
                 throw new Exception("フレームを書けませんでした．" + result.ToString());
@@ -151,7 +151,7 @@ namespace Avi.Conversion
         /// </summary>
         public void OpenFrames()
         {
-            frameReader = NativeMethods.AVIStreamGetFrameOpen(bufferPointer, IntPtr.Zero);
+            frameReader = NativeMethods.AVIStreamGetFrameOpen(aviStream, IntPtr.Zero);
             if (frameReader == IntPtr.Zero)
                 throw new Exception("フレームを取り出せません．");
         }
@@ -190,9 +190,9 @@ namespace Avi.Conversion
         public override void ExportStream(string path)
         {
             SessionParams options = new SessionParams();
-            options.fccType = (uint)NativeMethods.StreamTypeVideo;
+            options.fccType = NativeMethods.StreamTypeVideo;
             options.fccHandler = FrameTiming.DefaultCodec;
-            NativeMethods.AVISaveV(path, 0, 0, 1, ref bufferPointer, ref options);
+            NativeMethods.AVISaveV(path, 0, 0, 1, ref aviStream, ref options);
         }
     }
 }

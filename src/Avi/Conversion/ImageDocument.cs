@@ -24,10 +24,10 @@ namespace Avi.Conversion
 		/// <summary>
 		/// AVIファイルからの生成の場合
 		/// </summary>
-		/// <param name="path">AVIファイルのハンドル</param>
-		private ImageDocument(int path)
+		/// <param name="file">AVIファイルのハンドル</param>
+		private ImageDocument(int file)
 		{
-			aviFile = path;
+			aviFile = file;
 		}
 
 		/// <summary>
@@ -36,11 +36,11 @@ namespace Avi.Conversion
 		/// <returns>取得されたストリーム</returns>
 		public Frame AddFrame()
 		{
-			int urnval;
+			int result;
 			IntPtr	ps;
-			urnval = NativeMethods.AVIFileGetStream( aviFile, out ps, NativeMethods.StreamTypeVideo, 0);
-			if(urnval != 0)
-				throw new Exception("ストリームを生成できませんでした．:" + urnval.ToString());
+			result = NativeMethods.AVIFileGetStream( aviFile, out ps, NativeMethods.StreamTypeVideo, 0);
+			if(result != 0)
+				throw new Exception("ストリームを生成できませんでした．:" + result.ToString());
 
 			Frame res = new Frame(aviFile, ps);
 			streams.Add(res);
@@ -53,11 +53,11 @@ namespace Avi.Conversion
 		/// <returns>取得されたストリーム</returns>
 		public CaptureStream AddPixelBuffer()
 		{
-			int urnval;
+			int result;
 			IntPtr	ps;
-			urnval = NativeMethods.AVIFileGetStream( aviFile, out ps, NativeMethods.StreamTypeAudio, 0);
-			if(urnval != 0)
-				throw new Exception("ストリームを生成できませんでした．:" + urnval.ToString());
+			result = NativeMethods.AVIFileGetStream( aviFile, out ps, NativeMethods.StreamTypeAudio, 0);
+			if(result != 0)
+				throw new Exception("ストリームを生成できませんでした．:" + result.ToString());
 
 			CaptureStream res = new CaptureStream(aviFile, ps);
 			streams.Add(res);
@@ -77,7 +77,7 @@ namespace Avi.Conversion
         public Frame CreateFrame(bool mode, double rr, int w, int h, int stride, PixelFormat p)
         {
             Frame s = new Frame(aviFile, mode, rr, w, h, stride, p);
-			int i = streams.Add(s);
+			streams.Add(s);
             return s;
         }
 
@@ -109,77 +109,77 @@ namespace Avi.Conversion
 				source.Close();
 			}
 		}
-		private IntPtr PadBuffer(int length, IntPtr buffer, int format, ref EncoderConfig info)
+		private IntPtr PadBuffer(int length, IntPtr buffer, int bufferLength, ref EncoderConfig info)
 		{
 			int datasize = (int)(length * info.dwSampleSize);
 			byte[] data = new byte[datasize];
-			int size = datasize + format;
-			IntPtr tmp = Marshal.AllocHGlobal( size);
-			Marshal.Copy( data, 0, tmp, datasize);
+			int size = datasize + bufferLength;
+			IntPtr padded = Marshal.AllocHGlobal( size);
+			Marshal.Copy( data, 0, padded, datasize);
 
-			byte[] tmp2 = new byte[format];
-			Marshal.Copy( buffer, tmp2, 0, format);
-			IntPtr p4 = new IntPtr( tmp.ToInt64() + datasize);
-			Marshal.Copy( tmp2, 0, p4, format);
+			byte[] samples = new byte[bufferLength];
+			Marshal.Copy( buffer, samples, 0, bufferLength);
+			IntPtr end = new IntPtr( padded.ToInt64() + datasize);
+			Marshal.Copy( samples, 0, end, bufferLength);
 
 			info.dwLength = (uint)size;
 
-			return tmp;
+			return padded;
 		}
 
 		public void WriteFrame(CaptureStream stream, int rate)
 		{
-			EncoderConfig buffer = new EncoderConfig();
-			NativeMethods.ColorInfo form = new NativeMethods.ColorInfo();
+			EncoderConfig info = new EncoderConfig();
+			NativeMethods.ColorInfo format = new NativeMethods.ColorInfo();
 
-			int left = 0;
-			IntPtr pt = stream.AllocateBuffer( ref buffer, ref form, ref left);
+			int length = 0;
+			IntPtr pt = stream.AllocateBuffer( ref info, ref format, ref length);
 			
 			IntPtr data = pt;
 
 			if( rate > 0)
 			{
-				double rr = this.AddFrame().Rate;
-				int num = (int)(stream.BufferLength * (rate / rr));
+				double frameRate = this.AddFrame().Rate;
+				int silence = (int)(stream.BufferLength * (rate / frameRate));
 
-				data = PadBuffer( num - 1, data, left, ref buffer);
-				left = (int)buffer.dwLength;
+				data = PadBuffer( silence - 1, data, length, ref info);
+				length = (int)info.dwLength;
 				Marshal.FreeHGlobal( pt);
 			}
 
-			IntPtr tmp;
+			IntPtr audioStream;
 			int res;
 
-			res = NativeMethods.AVIFileCreateStream( aviFile, out tmp, ref buffer);
+			res = NativeMethods.AVIFileCreateStream( aviFile, out audioStream, ref info);
 			if(res != 0)
 				throw new Exception("ストリームを生成できませんでした．" + res.ToString());
-			res = NativeMethods.AVIStreamSetFormat( tmp, 0, ref form, Marshal.SizeOf(form));
+			res = NativeMethods.AVIStreamSetFormat( audioStream, 0, ref format, Marshal.SizeOf(format));
 			if(res != 0)
 				throw new Exception("ストリームを生成できませんでした．" + res.ToString());
-			res = NativeMethods.AVIStreamWrite( tmp, 0, left, data, left, 16, 0, 0);
+			res = NativeMethods.AVIStreamWrite( audioStream, 0, length, data, length, 16, 0, 0);
 			if(res != 0)
 				throw new Exception("ストリームを生成できませんでした．" + res.ToString());
-			res = NativeMethods.AVIStreamRelease( tmp);
+			res = NativeMethods.AVIStreamRelease( audioStream);
 			if(res != 0)
 				throw new Exception("ストリームを生成できませんでした．" + res.ToString());
 
 			Marshal.FreeHGlobal( data);
 		}
 
-		public void WriteFrame(IntPtr buffer, EncoderConfig format, NativeMethods.ColorInfo info, int left)
+		public void WriteFrame(IntPtr buffer, EncoderConfig info, NativeMethods.ColorInfo format, int length)
 		{
-			IntPtr tmp;
+			IntPtr audioStream;
 			int res;
-			res = NativeMethods.AVIFileCreateStream( aviFile, out tmp, ref format);
+			res = NativeMethods.AVIFileCreateStream( aviFile, out audioStream, ref info);
 			if(res != 0)
 				throw new Exception("ストリームを生成できませんでした．" + res.ToString());
-			res = NativeMethods.AVIStreamSetFormat( tmp, 0, ref info, Marshal.SizeOf(info));
+			res = NativeMethods.AVIStreamSetFormat( audioStream, 0, ref format, Marshal.SizeOf(format));
 			if(res != 0)
 				throw new Exception("ストリームを生成できませんでした．" + res.ToString());
-			res = NativeMethods.AVIStreamWrite( tmp, 0, left, buffer, left, 16, 0, 0);
+			res = NativeMethods.AVIStreamWrite( audioStream, 0, length, buffer, length, 16, 0, 0);
 			if(res != 0)
 				throw new Exception("ストリームを生成できませんでした．" + res.ToString());
-			res = NativeMethods.AVIStreamRelease( tmp);
+			res = NativeMethods.AVIStreamRelease( audioStream);
 			if(res != 0)
 				throw new Exception("ストリームを生成できませんでした．" + res.ToString());
 
@@ -193,56 +193,56 @@ namespace Avi.Conversion
 		/// <param name="y">終了時間（秒）</param>
 		public ImageDocument CropFile(string path2, float x, float y)
 		{
-			ImageDocument s = new ImageDocument(path2, false);
+			ImageDocument cut = new ImageDocument(path2, false);
 
 			try
 			{
-				Frame a2 = this.AddFrame();
+				Frame video = this.AddFrame();
 
-                int i, w = (int)(a2.Rate * x);
-                int h = (int)(a2.Rate * y);
+                int i, first = (int)(video.Rate * x);
+                int last = (int)(video.Rate * y);
 
-                a2.OpenFrames();
-                Bitmap view = a2.GetBitmap(w);
+                video.OpenFrames();
+                Bitmap view = video.GetBitmap(first);
 
-                Frame o = s.CreateFrame( false, a2.Rate, view);
+                Frame cutVideo = cut.CreateFrame( false, video.Rate, view);
 
-                for( i = w + 1; i <= h; i++)
+                for( i = first + 1; i <= last; i++)
                 {
-                    view = a2.GetBitmap( i);
-                    o.AddBitmap( view);
+                    view = video.GetBitmap( i);
+                    cutVideo.AddBitmap( view);
                 }
-                a2.CloseFrames();
+                video.CloseFrames();
                 CaptureStream audio = this.AddPixelBuffer();
 				EncoderConfig info	= new EncoderConfig();
-				NativeMethods.ColorInfo buffer= new NativeMethods.ColorInfo();
-				int left =0;
+				NativeMethods.ColorInfo format= new NativeMethods.ColorInfo();
+				int length =0;
 
-				IntPtr pt = audio.AllocateBuffer( ref info, ref buffer, ref left);
-                int size = (int)(x * (audio.BufferLength * buffer.nChannels * audio.DeviceCount) / 8f);
-                int size2 = (int)(y * (audio.BufferLength * buffer.nChannels * audio.DeviceCount) / 8f);
+				IntPtr samples = audio.AllocateBuffer( ref info, ref format, ref length);
+                int start = (int)(x * (audio.BufferLength * format.nChannels * audio.DeviceCount) / 8f);
+                int end = (int)(y * (audio.BufferLength * format.nChannels * audio.DeviceCount) / 8f);
 
-                IntPtr pt2 = new IntPtr(pt.ToInt64() + size);
-                byte[] data = new byte[size2-size];
-                Marshal.Copy(pt2, data, 0, data.Length);
-                Marshal.FreeHGlobal(pt);
+                IntPtr sectionStart = new IntPtr(samples.ToInt64() + start);
+                byte[] data = new byte[end-start];
+                Marshal.Copy(sectionStart, data, 0, data.Length);
+                Marshal.FreeHGlobal(samples);
 
 				info.dwLength	= (uint)data.Length;
 				info.dwStart	= 0;
 
-				IntPtr pt1 = Marshal.AllocHGlobal(data.Length);
-				Marshal.Copy( data, 0, pt1, data.Length);
-				s.WriteFrame( pt1, info, buffer, data.Length);
-				Marshal.FreeHGlobal(pt1);
+				IntPtr section = Marshal.AllocHGlobal(data.Length);
+				Marshal.Copy( data, 0, section, data.Length);
+				cut.WriteFrame( section, info, format, data.Length);
+				Marshal.FreeHGlobal(section);
 
 			}
 			catch( Exception e)
 			{
-				s.Close();
+				cut.Close();
 				throw e;
 			}
 
-			return s;
+			return cut;
 		}
 
 		public void Close()
@@ -260,17 +260,17 @@ namespace Avi.Conversion
 		/// <param name="stream">保存するストリーム</param>
 		public static void RestrictAccess( string path, CaptureSource stream)
 		{
-			IntPtr pa = stream.Buffer;
+			IntPtr ps = stream.AviStream;
 
-			SessionParams la = new SessionParams();
-			la.fccType	= (uint)NativeMethods.StreamTypeVideo;
-			la.lpFormat	= IntPtr.Zero;
-			la.lpParms	= IntPtr.Zero;
+			SessionParams options = new SessionParams();
+			options.fccType	= NativeMethods.StreamTypeVideo;
+			options.lpFormat	= IntPtr.Zero;
+			options.lpParms	= IntPtr.Zero;
 
-			if( NativeMethods.AVISaveOptions( IntPtr.Zero, (uint)3, 1, ref pa, ref la) == 1)
-				NativeMethods.AVISaveV(path, 0, 0, 1, ref pa, ref la);
+			if( NativeMethods.AVISaveOptions( IntPtr.Zero, 3, 1, ref ps, ref options) == 1)
+				NativeMethods.AVISaveV(path, 0, 0, 1, ref ps, ref options);
 
-			NativeMethods.AVISaveOptionsFree( 1, ref la);
+			NativeMethods.AVISaveOptionsFree( 1, ref options);
 
 		}
 
