@@ -37,7 +37,6 @@ namespace ImageProcessing
 			int separatorIndex;
 			try
 			{
-				separatorIndex = 0;
 				separatorIndex = text.LastIndexOf(StringDecoder.DecodeString(""));
 				result = text.Substring(separatorIndex + 1, text.Length - separatorIndex - 1);
 			}

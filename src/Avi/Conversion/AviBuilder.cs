@@ -19,7 +19,7 @@ namespace Avi.Conversion {
         private ArrayList counts = new ArrayList();
         private PixelProcessor filters = new PixelProcessor();
         private TextHelper textHelper = new TextHelper();
-        internal bool ProcessSequence(string inputPath, string outputPath, int width, int height, string codecName, bool grayscale, bool smoothScaling, bool recolour, bool warp, bool addTrailer, bool splitFiles, string header, string pattern) {
+        internal bool ProcessSequence(string inputPath, string outputPath, int width, int height, string codecName, bool invert, bool fit, bool border, bool reflection, bool addTrailer, bool splitFiles, string audioFile, string pattern) {
             bool result = true;
 
             entries.Clear();
@@ -85,7 +85,7 @@ namespace Avi.Conversion {
                     }
                     Console.WriteLine("Small Model: " + codecName);
                 }
-                result = BuildVideo(inputPath, outputPath, width, height, codecName, grayscale, smoothScaling, recolour, warp, addTrailer, splitFiles, header, pattern);
+                result = BuildVideo(inputPath, outputPath, width, height, codecName, invert, fit, border, reflection, addTrailer, splitFiles, audioFile, pattern);
             }
             else
             {
@@ -101,8 +101,7 @@ namespace Avi.Conversion {
         {
             bool result = true;
             uint codec = FrameTiming.DefaultCodec;
-            bool custom = codecName != "TieFighter";
-            if (custom)
+            if (codecName != "TieFighter")
             {
                 codec = FrameTiming.GetCodec(codecName);
                 if (TestCodec(codec, 320, 280))
@@ -111,10 +110,7 @@ namespace Avi.Conversion {
                 }
                 else
                 {
-                    string text = "File ";
-                    string name = codecName;
-                    string message = " could not be processed ";
-                    Console.WriteLine(text + name + message);
+                    Console.WriteLine("File " + codecName + " could not be processed ");
                     result = false;
                 }
             }
@@ -122,18 +118,18 @@ namespace Avi.Conversion {
             return result;
         }
 
-        private bool BuildVideo(string inputPath, string outputPath, int width, int height, string codecName, bool grayscale, bool smoothScaling, bool recolour, bool warp, bool addTrailer, bool splitFiles, string header, string pattern) {
+        private bool BuildVideo(string inputPath, string outputPath, int width, int height, string codecName, bool invert, bool fit, bool border, bool reflection, bool addTrailer, bool splitFiles, string audioFile, string pattern) {
             bool result = true;
-            bool writeHeader = header != "";
-            Color tailColor = Color.Black;
-            int minToSave = 25;
+            bool addAudio = audioFile != "";
+            Color borderColor = Color.Black;
+            int borderWidth = 25;
             try
             {
                 Console.WriteLine("Entries found: " + this.entries.Count + "");
                 new ProcessorBase();
                 ImageScaler scaler = new ImageScaler();
 
-                if (smoothScaling)
+                if (fit)
                 {
                     scaler.SetScaleMode(1);
                 }
@@ -146,24 +142,24 @@ namespace Avi.Conversion {
                 {
                     codec = FrameTiming.GetCodec(codecName);
                 }
-                string text = "";
+                string fileName = "";
                 if (splitFiles)
                 {
-                    text = outputPath + "^" + this.textHelper.GetFileName(this.entries[0].ToString()) + "*th.bmp";
+                    fileName = outputPath + "^" + this.textHelper.GetFileName(this.entries[0].ToString()) + "*th.bmp";
                 }
                 else
                 {
-                    text = outputPath;
+                    fileName = outputPath;
                 }
-                FrameGrabber grabber = new FrameGrabber(text, codec, 24u, width, height);
+                FrameGrabber grabber = new FrameGrabber(fileName, codec, 24u, width, height);
                 grabber.isValid = true;
                 try
                 {
-                    Image resourceImage = AVIgenerate.Properties.Resources.ClosingImage;
-                    Image image = null;
-                    Image top = null;
+                    Image image = AVIgenerate.Properties.Resources.ClosingImage;
+                    Image previousImage = null;
+                    Image nextImage = null;
                     Bitmap bitmapFinal;
-                    bitmapFinal = new Bitmap(resourceImage);
+                    bitmapFinal = new Bitmap(image);
 
                     for (int i = 0; i < entries.Count; i++)
                     {
@@ -175,7 +171,7 @@ namespace Avi.Conversion {
                         }
                         Console.WriteLine("Adding: " + this.entries[i].ToString() + " x" + this.counts[i].ToString());
                         FadeTransition transform = new FadeTransition();
-                        bool usePNG = true;
+                        bool isTransition = true;
                         TransformKind kind = TransformKind.Unset;
                         string key = this.entries[i].ToString().ToUpper().Replace("!", "");
                         switch (key)
@@ -208,81 +204,81 @@ namespace Avi.Conversion {
                                 kind = TransformKind.SlideLeft;
                                 break;
                             default:
-                                usePNG = false;
-                                resourceImage = Image.FromStream(new MemoryStream(File.ReadAllBytes(entries[i].ToString())));
+                                isTransition = false;
+                                image = Image.FromStream(new MemoryStream(File.ReadAllBytes(entries[i].ToString())));
                                 break;
                         }
-                        if (usePNG)
+                        if (isTransition)
                         {
                             if (i - 1 < 0)
                             {
-                                image = AVIgenerate.Properties.Resources.TransitionEdgeImage;
+                                previousImage = AVIgenerate.Properties.Resources.TransitionEdgeImage;
                             }
                             else
                             {
                                 if (entries[i - 1].ToString().Substring(0, 1) == "\u007F")
                                 {
-                                    image = AVIgenerate.Properties.Resources.TransitionEdgeImage;
+                                    previousImage = AVIgenerate.Properties.Resources.TransitionEdgeImage;
                                 }
                                 else
                                 {
-                                    image = Image.FromStream(new MemoryStream(File.ReadAllBytes(entries[i - 1].ToString())));
+                                    previousImage = Image.FromStream(new MemoryStream(File.ReadAllBytes(entries[i - 1].ToString())));
                                 }
                             }
                             if (i + 1 >= entries.Count)
                             {
-                                top = AVIgenerate.Properties.Resources.TransitionEdgeImage;
+                                nextImage = AVIgenerate.Properties.Resources.TransitionEdgeImage;
                             }
                             else
                             {
                                 if (entries[i + 1].ToString().Substring(0, 1) == "\u007F")
                                 {
-                                    top = AVIgenerate.Properties.Resources.TransitionEdgeImage;
+                                    nextImage = AVIgenerate.Properties.Resources.TransitionEdgeImage;
                                 }
                                 else
                                 {
-                                    top = Image.FromStream(new MemoryStream(File.ReadAllBytes(entries[i + 1].ToString())));
+                                    nextImage = Image.FromStream(new MemoryStream(File.ReadAllBytes(entries[i + 1].ToString())));
                                 }
                             }
                         }
-                        if (warp)
+                        if (reflection)
                         {
-                            if (usePNG)
+                            if (isTransition)
+                            {
+                                previousImage = Effects.CreateReflection(previousImage, true);
+                                nextImage = Effects.CreateReflection(nextImage, true);
+                            }
+                            else
                             {
                                 image = Effects.CreateReflection(image, true);
-                                top = Effects.CreateReflection(top, true);
-                            }
-                            else
-                            {
-                                resourceImage = Effects.CreateReflection(resourceImage, true);
                             }
                         }
-                        if (grayscale)
+                        if (invert)
                         {
-                            if (usePNG)
+                            if (isTransition)
+                            {
+                                previousImage = filters.InvertColors(previousImage);
+                                nextImage = filters.InvertColors(nextImage);
+                            }
+                            else
                             {
                                 image = filters.InvertColors(image);
-                                top = filters.InvertColors(top);
-                            }
-                            else
-                            {
-                                resourceImage = filters.InvertColors(resourceImage);
                             }
                         }
-                        if (usePNG)
+                        if (isTransition)
                         {
-                            image = scaler.Resize((Bitmap)image, width, height);
-                            top = scaler.Resize((Bitmap)top, width, height);
+                            previousImage = scaler.Resize((Bitmap)previousImage, width, height);
+                            nextImage = scaler.Resize((Bitmap)nextImage, width, height);
                         }
-                        if (usePNG)
+                        if (isTransition)
                         {
-                            if (recolour)
+                            if (border)
                             {
-                                image = Effects.AddBorder(image, minToSave, tailColor);
-                                top = Effects.AddBorder(top, minToSave, tailColor);
+                                previousImage = Effects.AddBorder(previousImage, borderWidth, borderColor);
+                                nextImage = Effects.AddBorder(nextImage, borderWidth, borderColor);
                             }
-                            transform.FirstImage = image;
-                            transform.SecondImage = top;
+                            transform.FirstImage = previousImage;
+                            transform.SecondImage = nextImage;
                             transform.FrameCount = int.Parse(this.counts[i].ToString());
                             if (kind == TransformKind.Crossfade)
                             {
@@ -323,19 +319,19 @@ namespace Avi.Conversion {
                         }
                         else
                         {
-                            bitmapFinal = new Bitmap(resourceImage);
+                            bitmapFinal = new Bitmap(image);
                             if (bitmapFinal.Width != width || bitmapFinal.Height != height)
                             {
                                 bitmapFinal = scaler.Resize(bitmapFinal, width, height);
                             }
-                            if (recolour)
+                            if (border)
                             {
-                                bitmapFinal = (Bitmap)Effects.AddBorder(bitmapFinal, minToSave, tailColor);
+                                bitmapFinal = (Bitmap)Effects.AddBorder(bitmapFinal, borderWidth, borderColor);
                             }
                         }
                         for (int j = 1; j <= Convert.ToInt32(this.counts[i].ToString()); j++)
                         {
-                            if (usePNG)
+                            if (isTransition)
                             {
                                 bitmapFinal.Dispose();
                                 bitmapFinal = new Bitmap(transform.GetFrame(j - 1));
@@ -343,11 +339,11 @@ namespace Avi.Conversion {
                                 {
                                     bitmapFinal = scaler.Resize(bitmapFinal, width, height);
                                 }
-                                grabber.CopyRow(bitmapFinal, false);
+                                grabber.AddFrame(bitmapFinal, false);
                             }
                             else
                             {
-                                grabber.CopyRow(bitmapFinal, false);
+                                grabber.AddFrame(bitmapFinal, false);
                             }
                             bitmapFinal.RotateFlip(RotateFlipType.Rotate180FlipX);
                         }
@@ -358,7 +354,7 @@ namespace Avi.Conversion {
                         bitmapFinal = scaler.Resize(bitmapFinal, width, height);
                         for (int k = 1; k <= 60; k++)
                         {
-                            grabber.CopyRow(bitmapFinal, false);
+                            grabber.AddFrame(bitmapFinal, false);
                             bitmapFinal.RotateFlip(RotateFlipType.Rotate180FlipX);
                         }
                     }
@@ -401,13 +397,13 @@ namespace Avi.Conversion {
                 throw ex;
             }
 
-            if (writeHeader)
+            if (addAudio)
             {
                 try
                 {
                     Console.WriteLine("Adding Headers...");
                     ImageDocument document = new ImageDocument(outputPath, true);
-                    document.WriteFrame(header, 0);
+                    document.WriteFrame(audioFile, 0);
                     document.Close();
                 }
                 catch (Exception ex)
@@ -427,17 +423,17 @@ namespace Avi.Conversion {
                 FrameGrabber grabber = new FrameGrabber("" + codec.ToString() + "*th.bmp", codec, 24u, width, height);
                 try
                 {
-                    Image resourceImage = AVIgenerate.Properties.Resources.ClosingImage;
-                    Bitmap bitmapFinal = new Bitmap(resourceImage);
-                    resourceImage = AVIgenerate.Properties.Resources.ClosingImage;
-                    bitmapFinal = new Bitmap(resourceImage);
+                    Image image = AVIgenerate.Properties.Resources.ClosingImage;
+                    Bitmap bitmapFinal = new Bitmap(image);
+                    image = AVIgenerate.Properties.Resources.ClosingImage;
+                    bitmapFinal = new Bitmap(image);
                     ImageScaler scaler = new ImageScaler();
                     bitmapFinal = scaler.Resize(bitmapFinal, width, height);
-                    grabber.CopyRow(bitmapFinal, true);
+                    grabber.AddFrame(bitmapFinal, true);
                     bitmapFinal.RotateFlip(RotateFlipType.Rotate180FlipX);
-                    grabber.CopyRow(bitmapFinal, true);
+                    grabber.AddFrame(bitmapFinal, true);
                     bitmapFinal.RotateFlip(RotateFlipType.Rotate180FlipX);
-                    grabber.CopyRow(bitmapFinal, true);
+                    grabber.AddFrame(bitmapFinal, true);
                     bitmapFinal.RotateFlip(RotateFlipType.Rotate180FlipX);
                     if (grabber.isValid)
                     {

@@ -43,19 +43,19 @@ namespace Avi.Conversion
         public unsafe bool BuildCrossfadeFrames()
         {
             Bitmap backImg = new Bitmap(firstBitmap) ;
-            BitmapData m0 = firstBitmap.LockBits(new Rectangle(0, 0, firstBitmap.Width, firstBitmap.Height),
+            BitmapData firstData = firstBitmap.LockBits(new Rectangle(0, 0, firstBitmap.Width, firstBitmap.Height),
                 ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb );
-            BitmapData m1 = secondBitmap.LockBits(new Rectangle(0, 0, secondBitmap.Width, secondBitmap.Height),
+            BitmapData secondData = secondBitmap.LockBits(new Rectangle(0, 0, secondBitmap.Width, secondBitmap.Height),
                 ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb );
 
-            BitmapData m2 = backImg.LockBits(
+            BitmapData blendData = backImg.LockBits(
                 new Rectangle(0, 0, firstBitmap.Width, firstBitmap.Height),
                 ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb );
 
 
-            int discount = 255 ;
-            int fg = (int)Math.Round((double)discount / (double)frameCount );   // 色抜き量
-            int stride = m0.Stride ;
+            int weight = 255 ;
+            int step = (int)Math.Round((double)weight / frameCount );   // 色抜き量
+            int stride = firstData.Stride ;
             byte* srcptr0, srcptr1, resultptr ;
             int offset = stride - firstBitmap.Width * 3 ;
             int i ;
@@ -63,9 +63,9 @@ namespace Avi.Conversion
             for (i = 0; i < frameCount; i++)
             {
                 // 1コマ分を合成
-                srcptr0 = (byte*)(void*)m0.Scan0 ;
-                srcptr1 = (byte*)(void*)m1.Scan0 ;
-                resultptr = (byte*)(void*)m2.Scan0 ;
+                srcptr0 = (byte*)firstData.Scan0 ;
+                srcptr1 = (byte*)secondData.Scan0 ;
+                resultptr = (byte*)blendData.Scan0 ;
 
                 int j, k ;
                 int b0, b1, b2, r0, r1, r2 ;
@@ -84,9 +84,9 @@ namespace Avi.Conversion
                         r1 = *srcptr1++ ; // Green
                         r2 = *srcptr1 ; // Red
 
-                        rr = (b2 * discount + (255 - discount) * r2) / 255 ;
-                        rg = (b1 * discount + (255 - discount) * r1) / 255 ;
-                        rb = (b0 * discount + (255 - discount) * r0) / 255 ;
+                        rr = (b2 * weight + (255 - weight) * r2) / 255 ;
+                        rg = (b1 * weight + (255 - weight) * r1) / 255 ;
+                        rb = (b0 * weight + (255 - weight) * r0) / 255 ;
 
                         *resultptr++ = (byte)rb ; // Blue
                         *resultptr++ = (byte)rg ; // Green
@@ -103,22 +103,22 @@ namespace Avi.Conversion
 
                 }
 
-                backImg.UnlockBits(m2) ;
+                backImg.UnlockBits(blendData) ;
                 frames[ i ] = (Image)backImg.Clone() ; // 合成イメージコピー
 
-                m2 = backImg.LockBits(
+                blendData = backImg.LockBits(
                     new Rectangle(0, 0, firstBitmap.Width, firstBitmap.Height),
                 ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb );
 
-                discount = Math.Max( discount - fg , 0 ) ;
-                if (i == FrameCount - 2) discount = 0 ;
+                weight = Math.Max( weight - step , 0 ) ;
+                if (i == FrameCount - 2) weight = 0 ;
             }
 
-            firstBitmap.UnlockBits(m0) ;
+            firstBitmap.UnlockBits(firstData) ;
 
-            secondBitmap.UnlockBits(m1) ;
+            secondBitmap.UnlockBits(secondData) ;
 
-            backImg.UnlockBits(m2) ;
+            backImg.UnlockBits(blendData) ;
             backImg.Dispose() ;
 
             return true ;
@@ -131,7 +131,7 @@ private bool ScrollVertical(bool down)
 
             Bitmap backImg = new Bitmap(firstBitmap.Width,firstBitmap.Height);
             Graphics g = Graphics.FromImage(backImg);
-            float offsetY = (float)firstBitmap.Height / (float)(frameCount - 1);
+            float offsetY = (float)firstBitmap.Height / (frameCount - 1);
 
             g.Clear( Color.Transparent ) ;
 
@@ -178,24 +178,24 @@ private bool ScrollVertical(bool down)
         }
 
 
-        // ビットマップ転送メソッド 左から右へ（down=true）・右から左へ（down=false）
-        private bool ScrollHorizontal(bool down)
+        // ビットマップ転送メソッド 左から右へ（right=true）・右から左へ（right=false）
+        private bool ScrollHorizontal(bool right)
         {
 
             Bitmap backImg = new Bitmap( firstBitmap.Width, firstBitmap.Height ) ;
             Graphics g = Graphics.FromImage( backImg ) ;
-            float offsetX = (float)firstBitmap.Width / (float)( frameCount - 1 ) ;
+            float offsetX = (float)firstBitmap.Width / ( frameCount - 1 ) ;
 
             g.Clear( Color.Transparent ) ;
 
             for (int i = 0; i < frameCount - 1; i++)
             {
-                if ( down )
+                if ( right )
                 {
                     // 左から右へ
                     g.DrawImage( firstBitmap ,
                         new Rectangle( 0, 0, firstBitmap.Width, firstBitmap.Height ) ,
-                        i * offsetX , 0 , (float)firstBitmap.Width , (float)firstBitmap.Height ,
+                        i * offsetX , 0 , firstBitmap.Width , firstBitmap.Height ,
                         GraphicsUnit.Pixel ) ;
                     g.DrawImage( secondBitmap ,
                         new Rectangle( (int)( secondBitmap.Width - i * offsetX ) , 0 , secondBitmap.Width , secondBitmap.Height ) ,
@@ -207,7 +207,7 @@ private bool ScrollVertical(bool down)
                     // 右から左へ
                     g.DrawImage( secondBitmap ,
                         new Rectangle( 0, 0, firstBitmap.Width, firstBitmap.Height ) ,
-                        firstBitmap.Width - i * offsetX , 0 , (float)firstBitmap.Width , (float)firstBitmap.Height ,
+                        firstBitmap.Width - i * offsetX , 0 , firstBitmap.Width , firstBitmap.Height ,
                         GraphicsUnit.Pixel ) ;
                     g.DrawImage( firstBitmap ,
                         new Rectangle( (int)( i * offsetX ) , 0 , secondBitmap.Width , secondBitmap.Height ) ,
@@ -235,8 +235,8 @@ private bool ScrollVertical(bool down)
 
             Bitmap backImg = new Bitmap( firstBitmap.Width, firstBitmap.Height ) ;
             Graphics g = Graphics.FromImage( backImg ) ;
-            float offsetX = (float)firstBitmap.Width / (float)( frameCount - 1 ) ;
-            float offsetY = (float)firstBitmap.Height / (float)( frameCount - 1 ) ;
+            float offsetX = (float)firstBitmap.Width / ( frameCount - 1 ) ;
+            float offsetY = (float)firstBitmap.Height / ( frameCount - 1 ) ;
 
             g.Clear( Color.Transparent ) ;
 

@@ -8,7 +8,7 @@ namespace Avi.Conversion
 {
     public class FrameGrabber
     {
-        private int m_CreateFile;
+        private int m_pFile;
         private IntPtr m_pavi;
         private IntPtr m_pStream;
         private uint frameRate;
@@ -39,7 +39,7 @@ namespace Avi.Conversion
                 bm.Dispose();
                 NativeMethods.AVIFileInit();
 
-                this.hr = NativeMethods.AVIFileOpenW(ref this.m_CreateFile, filePath, (int)OpenMode.CreateWrite, 0);
+                this.hr = NativeMethods.AVIFileOpenW(ref this.m_pFile, filePath, (int)OpenMode.CreateWrite, 0);
                 if (this.hr != 0)
                 {
                     this.lastError = "AVIFileOpenW失败";
@@ -50,7 +50,7 @@ namespace Avi.Conversion
             }
         }
 
-        public void CopyRow(Bitmap bmp, bool mirroring)
+        public void AddFrame(Bitmap bmp, bool quiet)
         {
             while (this.isValid)
             {
@@ -87,7 +87,7 @@ namespace Avi.Conversion
                 return;
             }
 
-            while (!mirroring)
+            while (!quiet)
             {
                 Console.WriteLine("*************************");
                 break;
@@ -104,9 +104,9 @@ namespace Avi.Conversion
             {
                 NativeMethods.AVIStreamRelease(this.m_pStream);
             }
-            if (this.m_CreateFile != 0)
+            if (this.m_pFile != 0)
             {
-                NativeMethods.AVIFileRelease(this.m_CreateFile);
+                NativeMethods.AVIFileRelease(this.m_pFile);
             }
             NativeMethods.AVIFileExit();
         }
@@ -127,7 +127,7 @@ namespace Avi.Conversion
                     streamInfo.rcFrameBottom = this.biHeight;
                     streamInfo.rcFrameRight = this.biWidth;
 
-                    this.hr = NativeMethods.AVIFileCreateStream(this.m_CreateFile, out this.m_pavi, ref streamInfo);
+                    this.hr = NativeMethods.AVIFileCreateStream(this.m_pFile, out this.m_pavi, ref streamInfo);
                     if (this.hr != 0)
                     {
                         this.isValid = false;

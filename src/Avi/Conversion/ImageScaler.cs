@@ -17,7 +17,7 @@ namespace Avi.Conversion
             scaleMode = type;
         }
 
-        public Bitmap Resize(Bitmap bp, int imgWidth, int imgHeight)
+        public Bitmap Resize(Bitmap source, int imgWidth, int imgHeight)
         {
             Bitmap bitmap = new Bitmap(imgWidth, imgHeight);
             try
@@ -27,7 +27,7 @@ namespace Avi.Conversion
                     Graphics graphics = Graphics.FromImage(bitmap);
                     try
                     {
-                        graphics.DrawImage(bp, 0, 0, imgWidth, imgHeight);
+                        graphics.DrawImage(source, 0, 0, imgWidth, imgHeight);
                     }
                     finally
                     {
@@ -40,7 +40,7 @@ namespace Avi.Conversion
                 if (scaleMode == 2)
                 {
                     bitmap.Dispose();
-                    bitmap = ScaleToFit(bp, 0, imgWidth, imgHeight);
+                    bitmap = ScaleToFit(source, 0, imgWidth, imgHeight);
                 }
                 if (scaleMode == 1)
                 {
@@ -48,11 +48,11 @@ namespace Avi.Conversion
                     bool bestFit = true;
                     if (bestFit)
                     {
-                        bitmap = ScaleToFit(bp, 0, imgWidth, imgHeight);
+                        bitmap = ScaleToFit(source, 0, imgWidth, imgHeight);
                     }
                     else
                     {
-                        bitmap = ScaleToFill(bp, imgWidth, imgHeight, 1);
+                        bitmap = ScaleToFill(source, imgWidth, imgHeight, 1);
                     }
                 }
             }
@@ -74,8 +74,8 @@ namespace Avi.Conversion
             float scale = 0f;
             float ratioX = 0f;
             float ratioY = 0f;
-            ratioX = (float)destWidth / (float)width;
-            ratioY = (float)destHeight / (float)height;
+            ratioX = (float)destWidth / width;
+            ratioY = (float)destHeight / height;
             if (ratioY < ratioX)
             {
                 scale = ratioX;
@@ -108,8 +108,8 @@ namespace Avi.Conversion
                         break;
                 }
             }
-            canvasWidth = (int)((float)width * scale);
-            canvasHeight = (int)((float)height * scale);
+            canvasWidth = (int)(width * scale);
+            canvasHeight = (int)(height * scale);
             Bitmap bitmap = new Bitmap(destWidth, destHeight, PixelFormat.Format24bppRgb);
             try
             {
@@ -126,21 +126,20 @@ namespace Avi.Conversion
             return bitmap;
         }
 
-        private static Rectangle FitRectangle(Rectangle value)
+        private static Rectangle FitRectangle(Rectangle bounds)
         {
-            Rectangle rectangle = new Rectangle(value.Location, value.Size);
+            Rectangle rectangle = new Rectangle(bounds.Location, bounds.Size);
             try
             {
-                bool greaterThan = rectangle.Height * sourceImage.Width > rectangle.Width * sourceImage.Height;
-                if (greaterThan)
+                if (rectangle.Height * sourceImage.Width > rectangle.Width * sourceImage.Height)
                 {
                     rectangle.Height = rectangle.Width * sourceImage.Height / sourceImage.Width;
-                    rectangle.Y += (value.Height - rectangle.Height) / 2;
+                    rectangle.Y += (bounds.Height - rectangle.Height) / 2;
                 }
                 else
                 {
                     rectangle.Width = rectangle.Height * sourceImage.Width / sourceImage.Height;
-                    rectangle.X += (value.Width - rectangle.Width) / 2;
+                    rectangle.X += (bounds.Width - rectangle.Width) / 2;
                 }
             }
             catch (Exception ex)

@@ -38,9 +38,8 @@ namespace Avi.Conversion
             string result = "";
             try
             {
-                int num = 0;
-                num = path.LastIndexOf("]");
-                result = path.Substring(num + 1, path.Length - num - 1);
+                int index = path.LastIndexOf("]");
+                result = path.Substring(index + 1, path.Length - index - 1);
             }
             catch (Exception ex)
             {

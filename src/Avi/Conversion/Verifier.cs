@@ -12,14 +12,14 @@ namespace Avi.Conversion
         /// <param name="dst">保存ファイルパス名</param>
         /// <param name="Width">動画サイズ：横</param>
         /// <param name="Height">動画サイズ：縦</param>
-        /// <param name="Extension">拡張子</param>
-        /// <param name="fixedSize">true ：固定</param>
-        /// <param name="fastTrans">true ：高速転送</param>
-        /// <param name="clear">true ：ファイルを一旦消す</param>
-        /// <param name="vga">VGA対応（自動リサイズ）</param>
-        /// <param name="dspsize">サイズを表示</param>
-        /// <param name="extra">追加フラグ</param>
-        /// <param name="codec">圧縮コーデック</param>
+        /// <param name="codecName">圧縮コーデック</param>
+        /// <param name="invert">true ：色を反転する</param>
+        /// <param name="fit">true ：縦横比を保って縮小（レターボックス）</param>
+        /// <param name="border">true ：枠を付ける</param>
+        /// <param name="reflection">true ：反射を付ける</param>
+        /// <param name="trailer">true ：閉じの画像を60コマ追加</param>
+        /// <param name="split">true ：項目ごとにファイルを分ける</param>
+        /// <param name="audio">追加する音声（WAVファイル）</param>
         /// <param name="options">オプション登録記述文字列</param>
         /// <returns></returns>
         public bool RunCheck(
@@ -28,14 +28,14 @@ namespace Avi.Conversion
                 string dst ,
                 int Width ,
                 int Height ,
-                string Extension ,
-                bool fixedSize ,
-                bool fastTrans ,
-                bool clear ,
-                bool vga ,
-                bool dspsize ,
-                bool extra ,
-                string codec ,
+                string codecName ,
+                bool invert ,
+                bool fit ,
+                bool border ,
+                bool reflection ,
+                bool trailer ,
+                bool split ,
+                string audio ,
                 string options
                            )
         {
@@ -43,21 +43,21 @@ namespace Avi.Conversion
             bool Result = true ;
 
             try {
-                AviBuilder hMake = new AviBuilder() ;
+                AviBuilder builder = new AviBuilder() ;
 
-                Result = hMake.ProcessSequence(
+                Result = builder.ProcessSequence(
                             src ,
                             dst ,
                             Width ,
                             Height ,
-                            Extension ,
-                            fixedSize ,
-                            fastTrans ,
-                            clear ,
-                            vga ,
-                            dspsize ,
-                            extra ,
-                            codec ,
+                            codecName ,
+                            invert ,
+                            fit ,
+                            border ,
+                            reflection ,
+                            trailer ,
+                            split ,
+                            audio ,
                             options
                                    ) ;
 
@@ -178,17 +178,17 @@ namespace Avi.Conversion
         /// <summary>
         /// 指定値をチェックし有ればTRUE
         /// </summary>
-        /// <param name="ckd">チェック対象</param>
+        /// <param name="codecName">チェック対象</param>
         /// <param name="dsp">ダイアログ表示？</param>
         /// <returns></returns>
-        internal bool CheckValue(string ckd , bool dsp)
+        internal bool CheckValue(string codecName , bool dsp)
         {
             bool ans = true ;
 
             try
             {
-                AviBuilder hMake = new AviBuilder() ;
-                ans = hMake.CheckInput( ckd );
+                AviBuilder builder = new AviBuilder() ;
+                ans = builder.CheckInput( codecName );
                 System.IO.File.WriteAllText(
                     ""  ,
                     ans.ToString()                          // 結果をテキストファイルに書く
