@@ -376,7 +376,7 @@ namespace ImageProcessing
 					if ((appendTrailer == true) & (separateFiles == false))
 					{
 						//append some seconds more of the closing screen
-						frame = new Bitmap((Image)AVIgenerate.Properties.Resources.ClosingImage);
+						frame = new Bitmap(AVIgenerate.Properties.Resources.ClosingImage);
 						frame = resizer.Resize(frame, intWidth, intHeight);
 						for (int i = 1; i <= 60; i++)
 						{
